@@ -1,0 +1,22 @@
+/// <summary>
+/// None is last, with value 15, so it is not the default value.
+/// </summary>
+public enum ItemSlotType
+{
+	Glove,
+	Helm,
+	Axe,
+	Bracelet,
+	Burp,
+	Gold,
+	Ink,
+	Magnet,
+	FreeStuff,
+	ResurrectionToken,
+	ComboDeal,
+	Mammoth,
+	HardCurrency,
+	PowerUp,
+	Runtime,
+	None
+}

@@ -1,0 +1,9 @@
+using System;
+using UnityEngine;
+
+/// <summary>
+/// Holds no data; only the type exists for serialization.
+/// </summary>
+[Serializable] public class StomachMeter 
+{
+}
