@@ -73,7 +73,7 @@ class AchievementManager
 	{
 		switch (inAchievment.AchievementType)
 		{
-			case AchievementType.Total:
+			case AchievementType.Perma:
 				
 				var value_from_record 	= inPermaRecord.GetValue(inAchievment.TargetHashType);
 				var target_value		= inAchievment.TargetValue;

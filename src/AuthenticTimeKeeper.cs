@@ -117,7 +117,7 @@ class AuthenticTimeKeeper
             string signature = lines[1].Trim();
 
             long time;
-            if (DataSigner.Instance.IsSignatureValid(signature, timeValue, DataSigner.KeyPurpose.Time) && 
+            if (DataSigner.Instance.IsSignatureValid(timeValue, signature, DataSigner.KeyPurpose.Time) && 
                 Int64.TryParse(timeValue, out time))
             {
                 return time;

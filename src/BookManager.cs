@@ -95,9 +95,9 @@ public class BookManager : MonoBehaviour
 			list.Add(entry);
 		}
 		
-		// Assumes BookChapter values from Areas to Food are contiguous and cover every chapter
+		// Assumes BookChapter values from Areas to Breakables are contiguous and cover every chapter
 		// used in _Data.
-		for(BookChapter chapter = BookChapter.Areas; chapter <= BookChapter.Food; chapter++)
+		for(BookChapter chapter = BookChapter.Areas; chapter <= BookChapter.Breakables; chapter++)
 		{
 			List<BookEntryData> list = GetEntriesForChapter(chapter);
 			list.Sort(CompareBookEntriesByLocalizedName);

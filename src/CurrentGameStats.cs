@@ -13,9 +13,9 @@ public class CurrentGameStats
 
 		// The by-type table refers to the same arrays, so RegisterCombo counts show up in
 		// GetComboCountAboveSizeByType.
-		_CombosCountsByType[ (int)ComboType.Combo ] = _CombosByCount;
-		_CombosCountsByType[ (int)ComboType.Coins ] = _CombosByCoinCount;
-		_CombosCountsByType[ (int)ComboType.Monsters ] = _CombosByMonsterCount;
+		_CombosCountsByType[ (int)ComboType.Count ] = _CombosByCount;
+		_CombosCountsByType[ (int)ComboType.CoinCount ] = _CombosByCoinCount;
+		_CombosCountsByType[ (int)ComboType.MonsterCount ] = _CombosByMonsterCount;
      }
     
     /// <summary>

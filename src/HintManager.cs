@@ -188,8 +188,8 @@ public class HintManager
         //  HACK! Make sure you can't skip hard missions
         while (   hint != null 
                && (   (data.PlayerLevelIndex >= 23 && hint == _ContextualHints["SkipMission"])
-                   || (data.EquippedItems[(int)ItemSlotType.Head].Name == "King's Crown" && hint.SpecialItemSlot == "Health")
-                   || (data.EquippedItems[(int)ItemSlotType.Weapon].Name == "Immortal Axe" && hint.SpecialItemSlot == "Axe")
+                   || (data.EquippedItems[(int)ItemSlotType.Helm].Name == "King's Crown" && hint.SpecialItemSlot == "Health")
+                   || (data.EquippedItems[(int)ItemSlotType.Axe].Name == "Immortal Axe" && hint.SpecialItemSlot == "Axe")
                   ))
         {
             hint = GetRandomHint();
@@ -258,7 +258,7 @@ public class HintManager
         bool result = false;
 
         //  Loop for each item that looks at things in ForSale (not NewlyUnlocked)
-        for (ItemSlotType itemSlot = ItemSlotType.Glove; itemSlot < ItemSlotType.NUM; itemSlot++)
+        for (ItemSlotType itemSlot = ItemSlotType.Glove; itemSlot < ItemSlotType.Num; itemSlot++)
         {
             ItemData nextBestForSlot = ItemUtils.GetNextBestUnownedItemForSlot(itemSlot);
             if (nextBestForSlot != null)
@@ -302,7 +302,7 @@ public class HintManager
         List<ItemData> affordableItems = new List<ItemData>();
         List<ItemData> buyableItems = new List<ItemData>();
         
-        for (ItemSlotType itemSlot = ItemSlotType.Glove; itemSlot < ItemSlotType.NUM; itemSlot++)
+        for (ItemSlotType itemSlot = ItemSlotType.Glove; itemSlot < ItemSlotType.Num; itemSlot++)
         {
             ItemData nextBestForSlot = ItemUtils.GetNextBestUnownedItemForSlot(itemSlot);
             if (nextBestForSlot != null)

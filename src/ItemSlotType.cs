@@ -1,5 +1,5 @@
 /// <summary>
-/// None is last, with value 15, so it is not the default value.
+/// None is last, with value 15, so it is not the default value. Num counts the slots before it.
 /// </summary>
 public enum ItemSlotType
 {
@@ -18,5 +18,6 @@ public enum ItemSlotType
 	HardCurrency,
 	PowerUp,
 	Runtime,
-	None
+	None,
+	Num = None
 }

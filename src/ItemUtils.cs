@@ -357,7 +357,7 @@ public static class ItemUtils
 				continue;
 			}
 
-			if (itemSlotInfo.ItemSlotBehavior == ItemSlotBehavior.SingleEquippedUpgradesOrPurchases)
+			if (itemSlotInfo.ItemSlotBehavior == ItemSlotBehavior.SingleEquipped)
 			{
 				ItemStatus status = PersistentPlayerData.Instance.GetItemStatus(itemData.IDString);
 
@@ -377,7 +377,7 @@ public static class ItemUtils
 
 		if (possibleItems.Count > 0)
 		{
-			if (itemSlotInfo.ItemSlotBehavior == ItemSlotBehavior.SingleEquippedUpgradesOrPurchases && possibleItems.Count > 0)
+			if (itemSlotInfo.ItemSlotBehavior == ItemSlotBehavior.SingleEquipped && possibleItems.Count > 0)
 			{
 				return possibleItems[0];
 			}

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using UnityEngine;
 using Assets.Scripts.Utils.Json;
 
 /// <summary>

@@ -87,7 +87,7 @@ public class LoginBonusDetailPopup : MonoBehaviour
     {
         // Only a completed video closes the popup and reports true; any other result leaves it
         // open.
-        if (inError == Ads.Error.NoError)
+        if (inError == Ads.Error.None)
         {
             _OnRecieveReward(true);
             Destroy(gameObject);

@@ -106,7 +106,7 @@ public class Magnet : MonoBehaviour {
     Coin coin = inOtherCollider.gameObject.GetComponent<Coin>();
     // Only live coins not already held by another magnet are taken, and their index is recorded so
     // removal can be done in constant time.
-    if (coin != null && coin.IsAlive && coin.TypeOfGem == Gem.GemType.Coin && Time.time > coin.FirstTimeAxeable && !coin.HasMagneter) {
+    if (coin != null && coin.IsAlive && coin.TypeOfGem == GemType.NotAGem && Time.time > coin.FirstTimeAxeable && !coin.HasMagneter) {
       _AttractedObjects.Add(new AttractedObject(coin, _LerpDuration));
       coin.SetMagneter(this, _AttractedObjects.Count - 1);
     }

@@ -89,4 +89,40 @@ public static class MathfUtils {
     Ray ray = inCamera.ScreenPointToRay( inScreenPoint );
     return GetPlaneRayIntersection( inPlane, ray );
   }
+
+  /// <summary>
+  /// Time for a chaser at the origin moving at inSpeed to meet a target at inTargetDelta moving at
+  /// inTargetVelocity, from |delta + velocity * t| = speed * t. outAim is the chaser's velocity
+  /// (unit direction times inSpeed), so outAim * time is the meeting point. A target that cannot
+  /// be caught is aimed at where it is now.
+  /// </summary>
+  public static float GetAimToLeadMovingTarget( Vector3 inTargetDelta, Vector3 inTargetVelocity, float inSpeed, out Vector3 outAim ) {
+    float a = Vector3.Dot( inTargetVelocity, inTargetVelocity ) - inSpeed * inSpeed;
+    float b = 2.0f * Vector3.Dot( inTargetDelta, inTargetVelocity );
+    float c = Vector3.Dot( inTargetDelta, inTargetDelta );
+    float time = -1.0f;
+    if ( Mathf.Abs( a ) < 0.0001f ) {
+      // Equal speeds: the quadratic drops to b * t + c = 0.
+      if ( b < 0.0f ) { time = -c / b; }
+    }
+    else {
+      float discriminant = b * b - 4.0f * a * c;
+      if ( discriminant >= 0.0f ) {
+        float root = Mathf.Sqrt( discriminant );
+        float t0 = ( -b - root ) / ( 2.0f * a );
+        float t1 = ( -b + root ) / ( 2.0f * a );
+        // The earliest meeting that is not in the past.
+        if ( t0 > t1 ) { float swap = t0; t0 = t1; t1 = swap; }
+        time = t0 >= 0.0f ? t0 : t1;
+      }
+    }
+    if ( time < 0.0f || inSpeed <= 0.0f ) {
+      time = inSpeed > 0.0f ? inTargetDelta.magnitude / inSpeed : 0.0f;
+      outAim = inTargetDelta.normalized * inSpeed;
+      return time;
+    }
+    Vector3 meetingPoint = inTargetDelta + inTargetVelocity * time;
+    outAim = meetingPoint.normalized * inSpeed;
+    return time;
+  }
 } //MathfUtils // MathfUtils

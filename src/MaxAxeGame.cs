@@ -231,7 +231,7 @@ public class MaxAxeGame : MonoBehaviour
             PersistentPlayerData.Instance.PlayerBank.AddInBank(Player.CurrencyBank);
         }
 
-        if (PersistentPlayerData.Instance.TutorialStage == TutorialStageType.Started)
+        if (PersistentPlayerData.Instance.TutorialStage == TutorialStage.NeverPlayed)
         {
             // During the tutorial gold is topped up to 1000: 350 gold gets 650 added, and 1000 or
             // more gets nothing.

@@ -2,7 +2,6 @@
 
 using System;
 using UnityEngine;
-using ContentEnums;
 
 [Serializable]
 public class MissionDisplay
@@ -57,7 +56,7 @@ public class MissionDisplay
     public void AdjustForAsian()
     {
         SharedUI.Instance.AdjustGUIStyleForAsianFullSize(_MissionStyle);
-        _SkipButton.AdjustForAsian();
+        _SkipButton.AdjustForAsian(5f);
     }
 
     /// <summary>
@@ -218,7 +217,7 @@ public class MissionDisplay
 
         //add skip button
         if (inMission != null &&
-            PersistentPlayerData.Instance.TutorialStage >= Tutorials.Stages.StartTutorialCompleted &&
+            PersistentPlayerData.Instance.TutorialStage >= TutorialStage.FinishedInitialTutorial &&
             inOnSkipMission != null && inShouldDrawAsComplete == false && _SkipButton.DoGUI(inOffset))
         {
             inOnSkipMission(inMission);

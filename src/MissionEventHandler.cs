@@ -372,7 +372,7 @@ public class MissionEventHandler
                 for( int j = 0; j < objectiveList.Count; ++j )
                 {
                     Mission.Objective missionOb = objectiveList[ j ];
-                    if( missionOb.Type == Mission.Objective.ObjectiveType.Distance && missionOb.MiniGameType == MiniGameType.MaxAxe )
+                    if( missionOb.Type == Mission.Objective.ObjectiveType.Distance && missionOb.MiniGameType == MiniGameType.MaxWalk )
                     {
                         // OneHeart objectives only gain distance while inHealth is exactly 2.
                         // Other MaxAxe distance objectives gain on every update.

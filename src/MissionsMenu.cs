@@ -2,7 +2,6 @@
 
 using System;
 using UnityEngine;
-using ContentEnums;
 [Serializable]
 public class MissionsMenu
 {

@@ -1,4 +1,3 @@
-using ContentEnums;
 using System.Collections;
 using UnityEngine;
 

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Ads;
 
 /// <summary>
 /// Menu listing free rewards; each row is built from the FreeStuff slot items that pass

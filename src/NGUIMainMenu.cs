@@ -211,7 +211,7 @@ public class NGUIMainMenu : BaseMenu {
 				if( Utils.CompareVersions(PersistentPlayerData.Instance.LastVersionPlayed, "1.6.0") == -1 ) {
 					ShowMessageFirstTimePostUpdate();
 
-					if( PersistentPlayerData.Instance.GetItemStatus("HDSpecial") >= ItemStatus.Used ) {
+					if( PersistentPlayerData.Instance.GetItemStatus("HDSpecial") >= ItemStatus.Owned ) {
 						PersistentPlayerData.Instance.ShowWelcomeBackShopTutorial = true;
 					}
 				}

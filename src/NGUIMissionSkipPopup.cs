@@ -65,7 +65,7 @@ public class NGUIMissionSkipPopup : MonoBehaviour
 		// Keeps the prefab's own depth (z) while centring it in the parent.
 		popup.gameObject.transform.localPosition = new Vector3(0.0f, 0.0f, startPos.z);
 
-		popup.Init(CurrencyType.Hard);
+		popup.Init(CurrencyType.Hard, null);
 	}
 
 	public void TrySkipMission()

@@ -110,7 +110,7 @@ public class NGUIWrapUpStatDisplay : MonoBehaviour {
 			
 			if (_CurrentWrapUpState == StickerWrapUpState) {
 				
-				PlatformServices.Instance.Ads.ShowStaticAdWithProbability(TuningVariables.Instance.ChanceOfAdOnWrapUp, "postLevel");
+				PlatformServices.Instance.Ads.ShowStaticAdWithProbability(TuningVariables.Instance.ChanceOfAdOnWrapUp, "postLevel", 0f, this);
 				_Menu.UnleashFunfetti();
 				
 				// Removal shifts later entries down one; the index keeps pointing at the next stat

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using UnityEngine;
 
 using JSONObject = Assets.Scripts.Utils.Json.JSONObject;
 

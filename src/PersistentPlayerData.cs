@@ -381,7 +381,7 @@ public class PersistentPlayerData
 
     public void RecordLastGame(Player inPlayer)
     {
-        RecordScore(inPlayer.Score);
+        RecordScore((long)inPlayer.Score);
         RecordDistance(inPlayer.DistanceTravelled);
         RecordPermaRecord(inPlayer.PermaRecord);
     }
@@ -948,9 +948,7 @@ public class PersistentPlayerData
         mainjson["MissionDataTracker"] = MissionDataTracker.GetAsJSON();
         mainjson["AccountData"] = AccountData.GetAsJSON();
         mainjson["EventTileTracker"] = EventTileTracker.GetAsJSON();
-        // The key written here has a leading space, so it differs from the "PlayerBank" key that
-        // LoadFromString reads.
-        mainjson[" PlayerBank"] = PlayerBank.GetAsJSON();
+        mainjson["PlayerBank"] = PlayerBank.GetAsJSON();
         mainjson["PermaRecord"] = PermaRecord.GetAsJSON();
         mainjson["AchievementTracker"] = AchievementTracker.GetAsJSON();
         // Writes fresh metadata instead of the loaded CloudSaveMetaData.

@@ -18,6 +18,7 @@ public enum MovementState
     Mounted,
     Dead,
     Hurt,
+    Attacking,
 }
 
 public class Player : PlayerBase

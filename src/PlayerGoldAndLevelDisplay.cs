@@ -1,5 +1,4 @@
 using UnityEngine;
-using Semi;
 
 [System.Serializable]
 public class PlayerGoldAndLevelDisplay {

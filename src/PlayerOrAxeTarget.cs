@@ -632,7 +632,7 @@ public class PlayerOrAxeTarget : MonoBehaviour
 			PlayerOrAxeTarget otherPAT = otherGO.GetComponent< PlayerOrAxeTarget >();
 			
 			// The cast to Monster happens only after IsMonster is true.
-			if( otherPAT != null && otherPAT.IsMonster() && ( ( Monster )otherPAT ).MonsterType == MonsterType.SLIME )
+			if( otherPAT != null && otherPAT.IsMonster() && ( ( Monster )otherPAT ).MonsterType == MonsterType.Slime )
 			{
 				otherPAT.TakeDamage( _Damage, null, null );
 			}

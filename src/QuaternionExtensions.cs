@@ -7,7 +7,7 @@ public static class QuaternionExtensions {
 	/// 30° apart with a 10° step, t is 0.33. Gaps under 0.001° snap to `to`, which avoids dividing
 	/// by zero.
 	/// </summary>
-	public static Quaternion RotateTowardsSafe(Quaternion from, Quaternion to, float maxDegreesDelta)
+	public static Quaternion RotateTowardsSafe(this Quaternion from, Quaternion to, float maxDegreesDelta)
 	{
 		float angleBetween = Quaternion.Angle(from, to);
 		if (angleBetween > 0.001f)
@@ -19,7 +19,7 @@ public static class QuaternionExtensions {
 		return to;
 	}
 	
-	public static Quaternion RotateTowardsSafe(Quaternion from, Quaternion to, float maxDegreesDelta, out float outAngleBetween)
+	public static Quaternion RotateTowardsSafe(this Quaternion from, Quaternion to, float maxDegreesDelta, out float outAngleBetween)
 	{
 		float angleBetween = Quaternion.Angle(from, to);
 		// Reports the gap as it was before the step.

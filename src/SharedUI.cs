@@ -191,7 +191,7 @@ public class SharedUI : ScriptableObject
 
     public void DrawVellum(Rect inRect)
     {
-        UIUtils.DrawLeatherPanel(inRect, _VellumTopTexture, _VellumBottomTexture);
+        UIUtils.DrawLeatherPanel(inRect, _VellumTopTexture, _VellumBottomTexture, null);
     }
 
     public void DrawGrayVellum(Rect inRect)

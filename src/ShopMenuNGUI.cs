@@ -402,7 +402,7 @@ public class ShopMenuNGUI : BaseMenu
     {
         // Shaded only when the item is still locked; the press handler checks the same condition
         // to explain why.
-        if (PersistentPlayerData.Instance.GetItemStatus(inItem.IDString) == ItemStatus.NotInInventory && PersistentPlayerData.Instance.PlayerLevelNum < inItem.RequiredPlayerLevel)
+        if (PersistentPlayerData.Instance.GetItemStatus(inItem.IDString) == ItemStatus.Locked && PersistentPlayerData.Instance.PlayerLevelNum < inItem.RequiredPlayerLevel)
         {
             _BuyForSoftButton.IsShaded = true;
             _BuyForSoftButton.DisabledText = LM.Localize("Requires Level") + " " + inItem.RequiredPlayerLevel;
@@ -506,7 +506,7 @@ public class ShopMenuNGUI : BaseMenu
         // For slots that always have one item equipped, stats are compared with the equipped item
         // rather than with the selected item's own current level. An item already owned shows its
         // current stats; one not owned shows the stats it would be bought at.
-        if (info.ItemSlotBehavior == ItemSlotBehavior.SingleEquippedAlways && equippedItem != inSelectedItem)
+        if (info.ItemSlotBehavior == ItemSlotBehavior.SingleEquipped && equippedItem != inSelectedItem)
         {
             bool isOwned = PersistentPlayerData.Instance.GetItemStatus(inSelectedItem.IDString) == ItemStatus.Owned;
             nextLevelStats = isOwned ? ItemUtils.GetStatsForCurrentLevel(inSelectedItem) : ItemUtils.GetStatsForNextLevel(inSelectedItem);
@@ -548,8 +548,8 @@ public class ShopMenuNGUI : BaseMenu
 
     public void UpdateMannequin(ItemData inSelectedItem)
     {
-        // Only slots ordered at or below Body in the enum can be shown on the mannequin.
-        if (Intro.Instance && inSelectedItem.ItemSlotType <= ItemSlotType.Body)
+        // Only slots ordered at or below Bracelet in the enum can be shown on the mannequin.
+        if (Intro.Instance && inSelectedItem.ItemSlotType <= ItemSlotType.Bracelet)
         {
             Intro.Instance.PlayerMannequin.VisuallyEquipItem(inSelectedItem);
         }
@@ -691,7 +691,7 @@ public class ShopMenuNGUI : BaseMenu
         {
             // The level lock only applies to items not yet in the inventory; items already owned
             // can be upgraded with gold whatever the player's level.
-            if (PersistentPlayerData.Instance.GetItemStatus(_ItemSelector.SelectedItem.IDString) == ItemStatus.NotInInventory && PersistentPlayerData.Instance.PlayerLevelNum < _ItemSelector.SelectedItem.RequiredPlayerLevel)
+            if (PersistentPlayerData.Instance.GetItemStatus(_ItemSelector.SelectedItem.IDString) == ItemStatus.Locked && PersistentPlayerData.Instance.PlayerLevelNum < _ItemSelector.SelectedItem.RequiredPlayerLevel)
             {
                 SharedUI.Instance.ShowNGUIPopupDialog(LM.Localize("Level Not High Enough!"), LM.Localize("LockedUseBlingonite"), LM.Localize("Okay"));
             }

@@ -233,7 +233,7 @@ public class StickerWrapUpState : WrapUpState
 		
 		foreach( StickerData sticker in stickers )
 		{
-			var newSticker = Instantiate(_StickerSpritePrefab) as UISprite;
+			var newSticker = UnityEngine.Object.Instantiate(_StickerSpritePrefab) as UISprite;
 			newSticker.depth = depth++;
 			newSticker.transform.parent = StickerPanel.transform;
 			newSticker.transform.localScale = new Vector3 (4.5f, 4.5f, 4.5f);

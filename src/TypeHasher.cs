@@ -89,35 +89,35 @@ public static class TypeHasher
 			case TypeList.Monster:
 				return TypeHasher.GetHash(inMiniGame,
 				                          TypeList.Monster, 
-				                          (int)EnumUtils.EnumParseStringTemplate<MonsterType>(inString, supressWarning: true));
+				                          (int)EnumUtils.EnumParseStringTemplate<MonsterType>(inString, true));
 			case TypeList.Bush:
 				return TypeHasher.GetHash(inMiniGame, 
 				                          TypeList.Bush, 
-				                          (int)EnumUtils.EnumParseStringTemplate<BushType>(inString, supressWarning: true));
+				                          (int)EnumUtils.EnumParseStringTemplate<BushType>(inString, true));
 			case TypeList.Projectile:
 				return TypeHasher.GetHash(inMiniGame, 
 				                          TypeList.Projectile, 
-				                          (int)EnumUtils.EnumParseStringTemplate<ProjectileType>(inString, supressWarning: true));
+				                          (int)EnumUtils.EnumParseStringTemplate<ProjectileType>(inString, true));
 			case TypeList.Food:
 				return TypeHasher.GetHash(inMiniGame, 
 				                          TypeList.Food, 
-				                          (int)EnumUtils.EnumParseStringTemplate<FoodType>(inString, supressWarning: true));
+				                          (int)EnumUtils.EnumParseStringTemplate<FoodType>(inString, true));
 			case TypeList.Coin:
 				return TypeHasher.GetHash(inMiniGame, 
 				                          TypeList.Coin,
-				                          (int)EnumUtils.EnumParseStringTemplate<CoinType>(inString, supressWarning: true));
+				                          (int)EnumUtils.EnumParseStringTemplate<CoinType>(inString, true));
 			case TypeList.Rock:
 				return TypeHasher.GetHash(inMiniGame, 
 				                          TypeList.Rock, 
-				                          (int)EnumUtils.EnumParseStringTemplate<RockType>(inString, supressWarning: true));
+				                          (int)EnumUtils.EnumParseStringTemplate<RockType>(inString, true));
 			case TypeList.Crate:
 				return TypeHasher.GetHash(inMiniGame, 
 				                          TypeList.Crate, 
-				                          (int)EnumUtils.EnumParseStringTemplate<CrateType>(inString, supressWarning: true));
+				                          (int)EnumUtils.EnumParseStringTemplate<CrateType>(inString, true));
 			case TypeList.Misc:
 				return TypeHasher.GetHash(inMiniGame, 
 				                          TypeList.Misc, 
-				                          (int)EnumUtils.EnumParseStringTemplate<MiscType>(inString, supressWarning: true));
+				                          (int)EnumUtils.EnumParseStringTemplate<MiscType>(inString, true));
 		}
 		
 		return kUnknown;

@@ -267,7 +267,7 @@ public static class Utils
     {
         // Only players whose HDSpecial status is PURCHASED or higher are checked against the login
         // tracker. Everyone else is never eligible.
-        if ( PersistentPlayerData.Instance.GetItemStatus( "HDSpecial" ) >= UserInventory.ItemStatus.PURCHASED ) {
+        if ( PersistentPlayerData.Instance.GetItemStatus( "HDSpecial" ) >= ItemStatus.Owned ) {
             int secondsTilNextEligibilityTime;
             if ( PersistentPlayerData.Instance.DailyLoginTracker.IsEligibleForBonus( out secondsTilNextEligibilityTime ) ) {
                 return true;

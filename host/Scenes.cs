@@ -1,0 +1,56 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// What the scene files would hold: each scene's root objects, each root one GameObject with these
+/// components (shared/jobs.md 1.4). Serialized references that a scene would fill are left to the
+/// engine stand-in's placeholders.
+/// </summary>
+public static class Scenes
+{
+	/// <summary>The start levels and tiles named by StartLevelTable, Saga and ProceduralTileUniverse.</summary>
+	public static readonly string[] StartLevels = { "Start_Tutorial", "Start_Meadow", "Start_Bridge", "Start_Meadow_Winter", "Start_Bridge_Winter", "Start_Mammoth", "Saga_Start" };
+	public static readonly string[] Tiles = { "Warmup_A", "Warmup_B", "Tile_Forest_A", "Tile_Forest_B", "Tile_Winter_A", "Saga_Tile_A" };
+
+	public static void Register()
+	{
+		var scenes = EngineHost.Scenes;
+		scenes.Clear();
+		scenes["Loader"] = Roots(new[] { typeof(Loader) });
+		scenes["MainMenu"] = Roots(new[] { typeof(Camera), typeof(CameraTransitionManager), typeof(MainCameraTag) },
+		                           new[] { typeof(Intro) }, new[] { typeof(NGUIMainMenu) });
+		scenes["Book"] = Roots(new[] { typeof(Camera), typeof(MainCameraTag) }, new[] { typeof(BookManager) }, new[] { typeof(BookMenu) });
+		scenes["ShopItemAsyncLoader"] = Roots();
+		foreach (string level in StartLevels)
+		{
+			scenes[level] = Roots(new[] { typeof(CameraDolly), typeof(Camera), typeof(MainCameraTag) },
+			                      new[] { typeof(MaxAxeGame), typeof(GameHUD), typeof(AudioSource) },
+			                      new[] { typeof(HUDBatcher), typeof(MeshFilter), typeof(MeshRenderer) },
+			                      new[] { typeof(ProceduralStreamingManager) },
+			                      new[] { typeof(LevelBase) });
+		}
+		scenes["Start_Tutorial"].Add(new[] { typeof(Tutorial), typeof(AxePath) });
+		scenes["Start_Tutorial"].Add(new[] { typeof(TutorialHand) });
+		scenes["Start_Tutorial"].Add(new[] { typeof(TutorialDamageReporter) });
+		scenes["Saga_Start"].Add(new[] { typeof(SagaLevelEnder) });
+		foreach (string tile in Tiles)
+		{
+			scenes[tile] = Roots(new[] { typeof(LevelBase) });
+		}
+	}
+
+	static List<Type[]> Roots(params Type[][] inRoots)
+	{
+		return new List<Type[]>(inRoots);
+	}
+}
+
+/// <summary>The scene's tag on its main camera, so that Camera.main finds it.</summary>
+public class MainCameraTag : MonoBehaviour
+{
+	void Awake()
+	{
+		gameObject.tag = "MainCamera";
+	}
+}

@@ -1,0 +1,87 @@
+// Stand-in for the TabTale PSDK (namespace TabTale.Plugins.PSDK): set up, but no rewarded ad or banner is ever available unless a test makes a rewarded ad ready.
+using System;
+
+namespace TabTale.Plugins.PSDK
+{
+	public interface IPsdkBanners
+	{
+		void Show();
+		void Hide();
+		bool IsActive();
+	}
+
+	public interface IPsdkRewardedAds
+	{
+		bool IsAdReady();
+		void ShowAd();
+	}
+
+	public class PSDKMgr
+	{
+		static PSDKMgr _Instance;
+		public static PSDKMgr Instance { get { return _Instance ?? (_Instance = new PSDKMgr()); } }
+
+		/// <summary>Test hook: only a test sets this. While true a rewarded ad is ready and ShowAd plays it to
+		/// its end (will-show, should-reward, did-close).</summary>
+		public static bool TestRewardedAdReady;
+
+		readonly RewardedAds _RewardedAds = new RewardedAds();
+		readonly Banners _Banners = new Banners();
+
+		public bool Setup(string inConfigJson) { return true; }
+
+		public void GetAppLifecycleManager() { }
+
+		public IPsdkRewardedAds GetRewardedAdsService() { return _RewardedAds; }
+
+		public IPsdkBanners GetBannersService() { return _Banners; }
+
+		class RewardedAds : IPsdkRewardedAds
+		{
+			public bool IsAdReady() { return TestRewardedAdReady; }
+
+			public void ShowAd()
+			{
+				PsdkRewardedAdsListnerService listener = PsdkRewardedAdsListnerService.Instance;
+				if (TestRewardedAdReady)
+					listener.RaisePlayed();
+				else
+					listener.RaiseNotReady();
+			}
+		}
+
+		/// <summary>No banner is ever loaded, so none is shown.</summary>
+		class Banners : IPsdkBanners
+		{
+			public void Show() { }
+			public void Hide() { }
+			public bool IsActive() { return false; }
+		}
+	}
+
+	/// <summary>The rewarded-ad answers, as events.</summary>
+	public class PsdkRewardedAdsListnerService
+	{
+		static PsdkRewardedAdsListnerService _Instance;
+		public static PsdkRewardedAdsListnerService Instance { get { return _Instance ?? (_Instance = new PsdkRewardedAdsListnerService()); } }
+
+		public event Action adIsReadyEvent;
+		public event Action adIsNotReadyEvent;
+		public event Action adWillShowEvent;
+		public event Action adShouldRewardEvent;
+		public event Action adShouldNotRewardEvent;
+		public event Action adDidCloseEvent;
+
+		internal void RaiseNotReady()
+		{
+			if (adIsNotReadyEvent != null) adIsNotReadyEvent();
+		}
+
+		internal void RaisePlayed()
+		{
+			if (adWillShowEvent != null) adWillShowEvent();
+			if (adShouldRewardEvent != null) adShouldRewardEvent();
+			if (adDidCloseEvent != null) adDidCloseEvent();
+		}
+	}
+}
