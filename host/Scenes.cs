@@ -4,36 +4,37 @@ using UnityEngine;
 
 /// <summary>
 /// What the scene files would hold: each scene's root objects, each root one GameObject with these
-/// components (shared/jobs.md 1.4). Serialized references that a scene would fill are left to the
-/// engine stand-in's placeholders.
+/// components (shared/jobs.md 1.4), and the prefabs placed in it whose field values the scene
+/// gives (src/Resources). Other serialized references are left to the engine stand-in's
+/// placeholders.
 /// </summary>
 public static class Scenes
 {
 	/// <summary>The start levels and tiles named by StartLevelTable, Saga and ProceduralTileUniverse.</summary>
 	public static readonly string[] StartLevels = { "Start_Tutorial", "Start_Meadow", "Start_Bridge", "Start_Meadow_Winter", "Start_Bridge_Winter", "Start_Mammoth", "Saga_Start" };
-	public static readonly string[] Tiles = { "Warmup_A", "Warmup_B", "Tile_Forest_A", "Tile_Forest_B", "Tile_Winter_A", "Saga_Tile_A" };
+	public static readonly string[] Tiles = { "Warmup_A", "Warmup_B", "Warmup_A_Winter", "Warmup_B_Winter", "Tile_Forest_A", "Tile_Forest_B", "Tile_Winter_A", "Saga_Tile_A" };
 
 	public static void Register()
 	{
 		var scenes = EngineHost.Scenes;
 		scenes.Clear();
+		EngineHost.ScenePrefabs.Clear();
 		scenes["Loader"] = Roots(new[] { typeof(Loader) });
-		scenes["MainMenu"] = Roots(new[] { typeof(Camera), typeof(CameraTransitionManager), typeof(MainCameraTag) },
-		                           new[] { typeof(Intro) }, new[] { typeof(NGUIMainMenu) });
+		scenes["MainMenu"] = Roots(new[] { typeof(Camera), typeof(CameraTransitionManager), typeof(MainCameraTag) }, new[] { typeof(Intro) });
+		EngineHost.ScenePrefabs["MainMenu"] = new List<string> { "NGUIMainMenu" };
 		scenes["Book"] = Roots(new[] { typeof(Camera), typeof(MainCameraTag) }, new[] { typeof(BookManager) }, new[] { typeof(BookMenu) });
 		scenes["ShopItemAsyncLoader"] = Roots();
 		foreach (string level in StartLevels)
 		{
 			scenes[level] = Roots(new[] { typeof(CameraDolly), typeof(Camera), typeof(MainCameraTag) },
-			                      new[] { typeof(MaxAxeGame), typeof(GameHUD), typeof(AudioSource) },
 			                      new[] { typeof(HUDBatcher), typeof(MeshFilter), typeof(MeshRenderer) },
-			                      new[] { typeof(ProceduralStreamingManager) },
 			                      new[] { typeof(LevelBase) });
+			// MaxAxeGame with its GameHUD and AudioSource, and the streaming manager with its walk-speed curve.
+			EngineHost.ScenePrefabs[level] = new List<string> { "StartLevelRoot", "ProceduralStreamingRoot" };
 		}
-		scenes["Start_Tutorial"].Add(new[] { typeof(Tutorial), typeof(AxePath) });
 		scenes["Start_Tutorial"].Add(new[] { typeof(TutorialHand) });
 		scenes["Start_Tutorial"].Add(new[] { typeof(TutorialDamageReporter) });
-		scenes["Saga_Start"].Add(new[] { typeof(SagaLevelEnder) });
+		EngineHost.ScenePrefabs["Start_Tutorial"].Add("TutorialRoot");
 		foreach (string tile in Tiles)
 		{
 			scenes[tile] = Roots(new[] { typeof(LevelBase) });

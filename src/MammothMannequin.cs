@@ -6,6 +6,7 @@ using UnityEngine;
 /// the item, then hands control back to the shop. It carries no equipment, so it is not a
 /// PlayerMannequin.
 /// </summary>
+[RequireComponent(typeof(Animation))]
 public class MammothMannequin : MonoBehaviour
 {
     [SerializeField]

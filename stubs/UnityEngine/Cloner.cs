@@ -34,10 +34,21 @@ namespace UnityEngine
 			return map[original];
 		}
 
+		/// <summary>A prefab placed in a scene: a live copy under the prefab's own name, woken with the scene's other roots.</summary>
+		internal static GameObject PlaceInScene(GameObject prefab)
+		{
+			Dictionary<Object, Object> map = new Dictionary<Object, Object>();
+			GameObject copy = CopyTree(prefab, map);
+			foreach (KeyValuePair<Object, Object> pair in map)
+				if (pair.Key is Component c && !(c is Transform)) CopyFields(c, pair.Value, map);
+			MakeLive(copy);
+			return copy;
+		}
+
 		/// <summary>The hierarchy's GameObjects and blank components, kept out of the scene until the copy is complete.</summary>
 		static GameObject CopyTree(GameObject source, Dictionary<Object, Object> map)
 		{
-			GameObject go = new GameObject(source._name, true) { _activeSelf = source._activeSelf, layer = source.layer, tag = source.tag };
+			GameObject go = new GameObject(source._name, true) { _activeSelf = source._activeSelf, _placeholder = source._placeholder, layer = source.layer, tag = source.tag };
 			map[source] = go;
 			map[source._transform] = go._transform;
 			go._transform._localPosition = source._transform._localPosition;

@@ -13,6 +13,9 @@ namespace UnityEngine
 		/// named after the first.</summary>
 		public static readonly Dictionary<string, List<Type[]>> Scenes = new Dictionary<string, List<Type[]>>();
 
+		/// <summary>Scene name -> the prefabs (Resources names) placed in it as further roots, with their field values.</summary>
+		public static readonly Dictionary<string, List<string>> ScenePrefabs = new Dictionary<string, List<string>>();
+
 		/// <summary>Simulated seconds per frame.</summary>
 		public static float FrameStep = 1f / 30f;
 
@@ -39,7 +42,14 @@ namespace UnityEngine
 			Scheduler.ResumeFrame();
 			Scheduler.RunInvokes();
 			foreach (MonoBehaviour mb in Running()) if (mb._started && mb._onEnabled) Lifecycle.Message(mb, "LateUpdate");
+			// Rendering draws nothing, but each enabled camera's scripts still hear that it rendered.
+			foreach (MonoBehaviour mb in Running())
+			{
+				Camera camera = mb.GetComponent<Camera>();
+				if (camera != null && camera.enabled && Lifecycle.Message(mb, "OnPostRender") is IEnumerator routine) Scheduler.Start(mb, routine, "OnPostRender");
+			}
 			Scheduler.ResumeEndOfFrame();
+			Input.EndFrame();
 			Lifecycle.FlushDestroys();
 		}
 
@@ -74,6 +84,7 @@ namespace UnityEngine
 			PlayerPrefs.Forget();
 			Time.Reset();
 			Application.Reset();
+			Input.Reset();
 		}
 
 		/// <summary>Enabled scripts on active scene objects, in creation order.</summary>
@@ -125,6 +136,9 @@ namespace UnityEngine
 				foreach (Type t in types) go.AddRaw(t);
 				roots.Add(go);
 			}
+			List<string> prefabs;
+			if (ScenePrefabs.TryGetValue(load.Name, out prefabs))
+				foreach (string prefab in prefabs) roots.Add(Cloner.PlaceInScene((GameObject)Resources.Load(prefab, typeof(GameObject))));
 			foreach (GameObject go in roots) Placeholders.FillScene(go);
 			foreach (GameObject go in roots) Lifecycle.SyncHierarchy(go);
 			load.Operation._done = true;

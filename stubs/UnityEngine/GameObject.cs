@@ -11,6 +11,7 @@ namespace UnityEngine
 		internal bool _activeSelf = true;
 		/// <summary>Part of an asset (a Resources prefab or an asset's placeholder): never live, never updated.</summary>
 		internal bool _prefab;
+		internal bool _placeholder;     // made by Placeholders for a field that no data filled
 		internal bool _dontDestroy;
 		internal bool _dying;
 

@@ -52,6 +52,12 @@ namespace UnityEngine
 			foreach (FieldInfo f in Serialization.SerializedFields(target.GetType()))
 			{
 				object value = f.GetValue(target);
+				// A prefab placed in a scene: its placeholder gives way to the scene's own object of that type.
+				if (ctx.SearchScene && value is Component pc && pc._gameObject._placeholder)
+				{
+					foreach (Object o in Lifecycle.FindAll(f.FieldType, false))
+						if (o is Component found && !found._gameObject._placeholder) { f.SetValue(target, value = found); break; }
+				}
 				if (value == null)
 				{
 					value = Make(f.FieldType, f.Name, ctx, depth);
@@ -130,6 +136,7 @@ namespace UnityEngine
 			bool asset = (object)ctx.Root == null || ctx.Root._prefab;
 			GameObject go = new GameObject(field, asset);
 			go._activeSelf = false;
+			go._placeholder = true;
 			if ((object)ctx.Root != null) go._transform.Attach(ctx.Root._transform);
 			return go;
 		}

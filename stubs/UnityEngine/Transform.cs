@@ -64,8 +64,8 @@ namespace UnityEngine
 
 		public Vector3 position
 		{
-			get { return (object)_parent == null ? _localPosition : _parent.localToWorldMatrix.MultiplyPoint(_localPosition); }
-			set { _localPosition = (object)_parent == null ? value : _parent.localToWorldMatrix.inverse.MultiplyPoint(value); }
+			get { return (object)_parent == null ? _localPosition : _parent.localToWorldMatrix.MultiplyPoint3x4(_localPosition); }
+			set { _localPosition = (object)_parent == null ? value : _parent.localToWorldMatrix.inverse.MultiplyPoint3x4(value); }
 		}
 		public Quaternion rotation
 		{
@@ -85,6 +85,6 @@ namespace UnityEngine
 		public void Rotate(float xAngle, float yAngle, float zAngle) { _localRotation = _localRotation * Quaternion.Euler(xAngle, yAngle, zAngle); }
 		public void Rotate(Vector3 axis, float angle) { _localRotation = _localRotation * Quaternion.AngleAxis(angle, axis); }
 
-		public Vector3 TransformPoint(Vector3 position) { return localToWorldMatrix.MultiplyPoint(position); }
+		public Vector3 TransformPoint(Vector3 position) { return localToWorldMatrix.MultiplyPoint3x4(position); }
 	}
 }

@@ -5,7 +5,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Net.Http;
-using System.Reflection;
 using System.Text;
 using System.Threading.Tasks;
 using System.Web;
@@ -100,16 +99,11 @@ namespace UnityEngine
 			return s.Length > 0 && s[0] == '\uFEFF' ? s.Substring(1) : s;
 		}
 
-		/// <summary>Gives the texture the downloaded image's size (PNG or JPEG), if the texture lets its size be set.</summary>
+		/// <summary>Gives the texture the downloaded image's size (PNG or JPEG); the pixels stay blank.</summary>
 		public void LoadImageIntoTexture(Texture2D tex)
 		{
 			int w, h;
-			if ((object)tex == null || !ImageSize(bytes, out w, out h)) return;
-			const BindingFlags any = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
-			MethodInfo resize = tex.GetType().GetMethod("Resize", any, null, new[] { typeof(int), typeof(int) }, null);
-			if (resize != null) { resize.Invoke(tex, new object[] { w, h }); return; }
-			PropertyInfo pw = tex.GetType().GetProperty("width", any), ph = tex.GetType().GetProperty("height", any);
-			if (pw != null && ph != null && pw.CanWrite && ph.CanWrite) { pw.SetValue(tex, w); ph.SetValue(tex, h); }
+			if ((object)tex != null && ImageSize(bytes, out w, out h)) tex.Resize(w, h);
 		}
 
 		static bool ImageSize(byte[] d, out int w, out int h)
