@@ -16,11 +16,17 @@ public static class TestGame
 
 	public static void Fresh()
 	{
+		SaveFolder = Path.Combine(Path.GetTempPath(), "maxaxe-tests", Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(SaveFolder);
+		Restart();
+	}
+
+	/// <summary>A new start of the program on the same device: the save folder stays.</summary>
+	public static void Restart()
+	{
 		EngineHost.Reset();
 		ResetStatics();
 		SdkStandIn.TestReset();
-		SaveFolder = Path.Combine(Path.GetTempPath(), "maxaxe-tests", Guid.NewGuid().ToString("N"));
-		Directory.CreateDirectory(SaveFolder);
 		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", SaveFolder);
 		Environment.SetEnvironmentVariable("UNITY_PLATFORM", "Android");
 		Environment.SetEnvironmentVariable("UNITY_HOST_MAP", "cdn.example=http://127.0.0.1:9;jenkins.example=http://127.0.0.1:9;time.example=http://127.0.0.1:9");
