@@ -9,7 +9,8 @@ using UnityEngine;
 /// The start: plays the engine's part and no more. It fills the scene table (what the scene files
 /// would hold), points the code's host names at this machine, loads "Loader" and runs the frame
 /// loop. Each line on standard input names a handler of the top menu, which is called as its
-/// button would call it. At the end of the input it runs the frames it was asked for and exits.
+/// button would call it, once the menu has finished its transition. At the end of the input it
+/// runs the frames it was asked for and exits.
 /// Usage: dotnet run --project host [frames after input, default 300]
 /// </summary>
 public static class Program
@@ -40,6 +41,8 @@ public static class Program
 		{
 			EngineHost.Step();
 			string command;
+			BaseMenu top = MenuManager.Instance.TopMenu;
+			if (top != null && top.IsTransitioning) continue;
 			if (lines.TryPeek(out command))
 			{
 				if (Press(command) || ++waited > 3000)

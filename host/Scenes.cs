@@ -22,7 +22,8 @@ public static class Scenes
 		scenes["Loader"] = Roots(new[] { typeof(Loader) });
 		scenes["MainMenu"] = Roots(new[] { typeof(Camera), typeof(CameraTransitionManager), typeof(MainCameraTag) }, new[] { typeof(Intro) });
 		EngineHost.ScenePrefabs["MainMenu"] = new List<string> { "NGUIMainMenu" };
-		scenes["Book"] = Roots(new[] { typeof(Camera), typeof(MainCameraTag) }, new[] { typeof(BookManager) }, new[] { typeof(BookMenu) });
+		scenes["Book"] = Roots(new[] { typeof(Camera), typeof(MainCameraTag) });
+		EngineHost.ScenePrefabs["Book"] = new List<string> { "BookRoot" };
 		scenes["ShopItemAsyncLoader"] = Roots();
 		foreach (string level in StartLevels)
 		{

@@ -80,7 +80,7 @@ class AchievementManager
 				
 				// For example, a record value of 45 against a target of 100 gives 0.45. Every
 				// other achievement type falls through and returns 0.
-				return value_from_record / target_value;
+				return (float)value_from_record / target_value;
 		}
 		
 		return 0;

@@ -95,9 +95,8 @@ public class BookManager : MonoBehaviour
 			list.Add(entry);
 		}
 		
-		// Assumes BookChapter values from Areas to Breakables are contiguous and cover every chapter
-		// used in _Data.
-		for(BookChapter chapter = BookChapter.Areas; chapter <= BookChapter.Breakables; chapter++)
+		// Every content chapter, Threats through Breakables (the values before TableOfContents).
+		for(BookChapter chapter = BookChapter.Threats; chapter <= BookChapter.Breakables; chapter++)
 		{
 			List<BookEntryData> list = GetEntriesForChapter(chapter);
 			list.Sort(CompareBookEntriesByLocalizedName);

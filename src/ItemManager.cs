@@ -245,7 +245,7 @@ public class ItemManager
 		// Currency bonus just makes money, we're not actually obtaining this item
 		if (itemData.CurrencyBonusOnPurchase != null)
 		{
-			PersistentPlayerData.Instance.PlayerBank.AddCurrency(itemData.CurrencyBonusOnPurchase);
+			PersistentPlayerData.Instance.PlayerBank.AddCurrency(itemData.CurrencyBonusOnPurchase * inQuantity);
 			
 			if (itemData.ItemBonusOnPurchase != null)
 			{

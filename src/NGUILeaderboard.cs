@@ -25,6 +25,8 @@ public class NGUILeaderboard : MonoBehaviour
 	{
 		RaldaZoManager.Instance.OnLoginChanged += OnFacebookLoginChanged;
 
+		// The board is built here first, so the player's rank can be recorded.
+		RefreshLeaderboard();
 		if ( _Leaderboard != null )
 		{
 			int thePlayerRank = PlatformServices.Instance.LeaderboardManager.GetPlayerRankOnLeaderboard( _Leaderboard );

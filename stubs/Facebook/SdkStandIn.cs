@@ -32,7 +32,8 @@ public static class SdkStandIn
 	internal static void DropPending() { _Pending.Clear(); }
 
 	/// <summary>Test hook: only a test calls this. Puts every SDK stand-in back to its start state
-	/// (nobody signed in, no ads, store unpaid, queues and logs empty). Handlers the game attached stay.</summary>
+	/// (nobody signed in, no ads, store unpaid, queues and logs empty). Handlers the game attached stay,
+	/// except Play Games' and Google billing's (their managers are rebuilt with the game's statics and attach them again).</summary>
 	public static void TestReset()
 	{
 		_Pending.Clear();

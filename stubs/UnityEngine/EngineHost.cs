@@ -23,7 +23,7 @@ namespace UnityEngine
 		static readonly List<PendingLoad> _loads = new List<PendingLoad>();
 
 		/// <summary>One frame: time moves on; pending level loads; Start for scripts that have not started; Update;
-		/// coroutines (next frame, WaitForSeconds, WWW, level loads); Invoke timers; LateUpdate; WaitForEndOfFrame;
+		/// coroutines (next frame, WaitForSeconds, WWW, level loads); Invoke timers; LateUpdate; OnGUI; WaitForEndOfFrame;
 		/// then the objects destroyed during the frame go.</summary>
 		public static void Step()
 		{
@@ -48,6 +48,7 @@ namespace UnityEngine
 				Camera camera = mb.GetComponent<Camera>();
 				if (camera != null && camera.enabled && Lifecycle.Message(mb, "OnPostRender") is IEnumerator routine) Scheduler.Start(mb, routine, "OnPostRender");
 			}
+			GUI.RunFrame(Running());
 			Scheduler.ResumeEndOfFrame();
 			Input.EndFrame();
 			Lifecycle.FlushDestroys();

@@ -1,6 +1,8 @@
 // Stand-in for the Unity engine (UnityEngine): immediate-mode GUI (GUI, GUILayout, GUIStyle, GUIContent,
-// GUIUtility, Event). State is kept, nothing is drawn, no button is ever clicked.
+// GUIUtility, Event). State is kept, nothing is drawn. The frame loop calls OnGUI with the mouse events of Input
+// (button 0) and a repaint; a button is clicked by a mouse release over it.
 using System;
+using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -13,14 +15,55 @@ namespace UnityEngine
 		public static void Label(Rect position, string text, GUIStyle style) { }
 		public static void Label(Rect position, GUIContent content, GUIStyle style) { }
 		public static void Label(Rect position, Texture image) { }
-		public static bool Button(Rect position, string text) => false;
-		public static bool Button(Rect position, string text, GUIStyle style) => false;
+		public static bool Button(Rect position, string text) => Clicked(position);
+		public static bool Button(Rect position, string text, GUIStyle style) => Clicked(position);
 		public static void DrawTexture(Rect position, Texture image) { }
 		public static void DrawTexture(Rect position, Texture image, ScaleMode scaleMode) { }
 		public static void DrawTextureWithTexCoords(Rect position, Texture image, Rect texCoords) { }
-		public static void BeginGroup(Rect position) { }
-		public static void BeginGroup(Rect position, string text, GUIStyle style) { }
-		public static void EndGroup() { }
+		public static void BeginGroup(Rect position) { _Groups.Push(position.position); }
+		public static void BeginGroup(Rect position, string text, GUIStyle style) { _Groups.Push(position.position); }
+		public static void EndGroup() { if (_Groups.Count > 0) _Groups.Pop(); }
+
+		static readonly Stack<Vector2> _Groups = new Stack<Vector2>();
+
+		/// The frame loop's GUI pass: each started script's OnGUI hears this frame's press and release of mouse
+		/// button 0 at Input.mousePosition (in GUI coordinates, top left origin), then a repaint; each call
+		/// starts from the identity matrix, white and no group.
+		internal static void RunFrame(List<MonoBehaviour> inScripts)
+		{
+			Vector2 mouse = new Vector2(Input.mousePosition.x, Screen.height - Input.mousePosition.y);
+			List<EventType> types = new List<EventType>();
+			if (Input.GetMouseButtonDown(0)) types.Add(EventType.MouseDown);
+			if (Input.GetMouseButtonUp(0)) types.Add(EventType.MouseUp);
+			types.Add(EventType.Repaint);
+			foreach (EventType type in types)
+			{
+				Event e = new Event { type = type, mousePosition = mouse };
+				foreach (MonoBehaviour mb in inScripts)
+				{
+					if (!mb._started || !mb._onEnabled) continue;
+					Event.current = e;
+					matrix = Matrix4x4.identity;
+					color = Color.white;
+					_Groups.Clear();
+					Lifecycle.Message(mb, "OnGUI");
+				}
+			}
+			Event.current = new Event();
+		}
+
+		/// A mouse release over the button: the event's point taken back through GUI.matrix and the open groups.
+		/// The button uses the event, so no later control sees it.
+		static bool Clicked(Rect position)
+		{
+			Event e = Event.current;
+			if (e == null || e.type != EventType.MouseUp) return false;
+			Vector2 p = matrix.inverse.MultiplyPoint(e.mousePosition);
+			foreach (Vector2 offset in _Groups) p -= offset;
+			if (!position.Contains(p)) return false;
+			e.Use();
+			return true;
+		}
 	}
 
 	public sealed class GUILayoutOption
@@ -96,8 +139,12 @@ namespace UnityEngine
 	public class Event
 	{
 		public EventType type = EventType.Repaint;
+		/// Where the mouse is, in screen GUI coordinates (top left origin).
+		public Vector2 mousePosition;
 
-		/// The event being handled; Repaint unless a test sets another.
+		public void Use() { type = EventType.Used; }
+
+		/// The event being handled; Repaint outside the frame loop's GUI pass.
 		public static Event current { get; set; } = new Event();
 	}
 }

@@ -52,8 +52,15 @@ namespace UnityEngine
 		/// Stand-in only: presses or releases mouse button 0, 1 or 2, as SetKey.
 		public static void SetMouseButton(int button, bool pressed) => SetKey(KeyCode.Mouse0 + button, pressed);
 
-		/// Stand-in only: the fingers now on the screen (none lifts them all).
-		public static void SetTouches(params Touch[] touches) => _Touches = touches ?? new Touch[0];
+		/// Stand-in only: the fingers now on the screen (none lifts them all). As Unity does on a device
+		/// (Input.simulateMouseWithTouches, on by default), the first finger also drives mouse button 0 and
+		/// the mouse position.
+		public static void SetTouches(params Touch[] touches)
+		{
+			_Touches = touches ?? new Touch[0];
+			if (_Touches.Length > 0) mousePosition = _Touches[0].position;
+			SetMouseButton(0, _Touches.Length > 0);
+		}
 
 		/// Stand-in only: called by the frame loop at the end of each frame; clears the "this frame"
 		/// key and button changes (held keys stay held).

@@ -84,6 +84,9 @@ namespace UnityEngine
 
 		static Object MakeObject(Type t, string field, Context ctx, int depth)
 		{
+			// A field typed as the engine's own base class (an optional "behaviour to switch") names no particular
+			// component: it stays null, as an unset one does in Unity, rather than pointing at the owner itself.
+			if (t == typeof(MonoBehaviour) || t == typeof(Behaviour) || t == typeof(Component)) return null;
 			// An object being filled further up refers back to itself: reuse it (breaks cycles).
 			foreach (object f in ctx.Filling)
 				if (t.IsInstanceOfType(f) && f is Object o && !(f is Transform)) return o;

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
+using System.Threading;
 using UnityEngine;
 
 /// <summary>
@@ -24,6 +25,7 @@ public static class TestGame
 	/// <summary>A new start of the program on the same device: the save folder stays.</summary>
 	public static void Restart()
 	{
+		SettleSaves();
 		EngineHost.Reset();
 		ResetStatics();
 		SdkStandIn.TestReset();
@@ -44,6 +46,18 @@ public static class TestGame
 		}, 3000);
 		if (!reached) throw new InvalidOperationException("the boot did not reach the main menu (scene " + Application.loadedLevelName + ")");
 		EngineHost.RunFrames(30);
+	}
+
+	/// <summary>
+	/// Save() writes the file on a pool thread from a static path: a new start waits for it, as the
+	/// device's process would have finished it.
+	/// </summary>
+	static void SettleSaves()
+	{
+		SpinWait.SpinUntil(() => ThreadPool.PendingWorkItemCount == 0, 2000);
+		Thread.Sleep(5);
+		object data = typeof(PersistentPlayerData).GetField("_Instance", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+		if (data != null) lock (data) { }
 	}
 
 	/// <summary>Every static field of the game's own types back to the value it had before the first test.</summary>
