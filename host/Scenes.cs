@@ -27,15 +27,16 @@ public static class Scenes
 		scenes["ShopItemAsyncLoader"] = Roots();
 		foreach (string level in StartLevels)
 		{
-			scenes[level] = Roots(new[] { typeof(CameraDolly), typeof(Camera), typeof(MainCameraTag) },
-			                      new[] { typeof(HUDBatcher), typeof(MeshFilter), typeof(MeshRenderer) },
+			scenes[level] = Roots(new[] { typeof(HUDBatcher), typeof(MeshFilter), typeof(MeshRenderer) },
 			                      new[] { typeof(LevelBase) });
-			// MaxAxeGame with its GameHUD and AudioSource, and the streaming manager with its walk-speed curve.
-			EngineHost.ScenePrefabs[level] = new List<string> { "StartLevelRoot", "ProceduralStreamingRoot" };
+			// The camera dolly pitched down at the player, MaxAxeGame with its GameHUD and AudioSource,
+			// and the streaming manager with its walk-speed curve.
+			EngineHost.ScenePrefabs[level] = new List<string> { "GameCamera", "StartLevelRoot", "ProceduralStreamingRoot" };
 		}
 		scenes["Start_Tutorial"].Add(new[] { typeof(TutorialHand) });
 		scenes["Start_Tutorial"].Add(new[] { typeof(TutorialDamageReporter) });
 		EngineHost.ScenePrefabs["Start_Tutorial"].Add("TutorialRoot");
+		EngineHost.ScenePrefabs["Start_Mammoth"].Add("RunningMountStartTrigger");
 		foreach (string tile in Tiles)
 		{
 			scenes[tile] = Roots(new[] { typeof(LevelBase) });

@@ -58,12 +58,13 @@ namespace UnityEngine
 			foreach (Object o in Lifecycle.FindAll(type, true)) return o;
 			return null;
 		}
-		public static Object[] FindObjectsOfType(Type type) { return new List<Object>(Lifecycle.FindAll(type, false)).ToArray(); }
+		/// <summary>Every object of the type on an active GameObject in the scene.</summary>
+		public static Object[] FindObjectsOfType(Type type) { return new List<Object>(Lifecycle.FindAll(type, true)).ToArray(); }
 		public static T FindObjectOfType<T>() where T : Object { return FindObjectOfType(typeof(T)) as T; }
 		public static T[] FindObjectsOfType<T>() where T : Object
 		{
 			List<T> found = new List<T>();
-			foreach (Object o in Lifecycle.FindAll(typeof(T), false)) found.Add((T)o);
+			foreach (Object o in Lifecycle.FindAll(typeof(T), true)) found.Add((T)o);
 			return found.ToArray();
 		}
 	}

@@ -3,7 +3,7 @@
 // - TextAsset: <path>.txt/.json/.bytes/.tsv/.csv;
 // - a ScriptableObject type (or, untyped, the ScriptableObject class named like the path's last part): an instance
 //   whose fields come from <path>.json (field name -> value) when it exists, the rest filled with placeholders;
-// - GameObject: a prefab from <path>.json {"components": {"Type": {fields}}, "children": {"name": {same}}, "active": bool}
+// - GameObject: a prefab from <path>.json {"components": {"Type": {fields}}, "children": {"name": {same}}, "active": bool, "tag": name}
 //   (a blank one when there is no file); a component type gives that component of the prefab;
 // - other assets (Texture2D, AudioClip, Material, Font, Mesh ...): a blank instance.
 // In the data, a string stands for a UnityEngine.Object: in a prefab, the name (or a/b path) of one of its own
@@ -111,6 +111,7 @@ namespace UnityEngine
 			if (node.ValueKind != JsonValueKind.Object) return;
 			JsonElement part;
 			if (node.TryGetProperty("active", out part) && part.ValueKind == JsonValueKind.False) go._activeSelf = false;
+			if (node.TryGetProperty("tag", out part)) go.tag = part.GetString();
 			if (node.TryGetProperty("components", out part))
 				foreach (JsonProperty c in part.EnumerateObject())
 				{

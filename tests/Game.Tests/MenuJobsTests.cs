@@ -362,9 +362,7 @@ public class MenuJobsTests
 	/// (each holds the player data's lock while it writes).</summary>
 	static PersistentPlayerData Saved()
 	{
-		SpinWait.SpinUntil(() => ThreadPool.PendingWorkItemCount == 0, 2000);
-		Thread.Sleep(5);
-		lock (PersistentPlayerData.Instance) { }
+		TestGame.SettleSaves();
 		return (PersistentPlayerData)Activator.CreateInstance(typeof(PersistentPlayerData), true);
 	}
 

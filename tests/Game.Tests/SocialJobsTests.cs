@@ -6,16 +6,8 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>Issue 15, first half: inbox, Facebook, leaderboards, achievements, cloud save.</summary>
-public class SocialJobsTests : IDisposable
+public class SocialJobsTests
 {
-	/// <summary>Save() writes the file on a pool thread from a static path: the next test's Fresh waits for it.</summary>
-	public void Dispose()
-	{
-		SpinWait.SpinUntil(() => ThreadPool.PendingWorkItemCount == 0, 2000);
-		Thread.Sleep(5);
-		lock (PersistentPlayerData.Instance) { }
-	}
-
 	[Fact]
 	public void J18_InboxListsAppRequestsAcceptingAGiftAddsRezAndTheReplyIsRateLimited()
 	{

@@ -52,7 +52,7 @@ public static class TestGame
 	/// Save() writes the file on a pool thread from a static path: a new start waits for it, as the
 	/// device's process would have finished it.
 	/// </summary>
-	static void SettleSaves()
+	public static void SettleSaves()
 	{
 		SpinWait.SpinUntil(() => ThreadPool.PendingWorkItemCount == 0, 2000);
 		Thread.Sleep(5);
