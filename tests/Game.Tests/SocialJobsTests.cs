@@ -83,6 +83,22 @@ public class SocialJobsTests
 	}
 
 	[Fact]
+	public void J20_TheAmazonBuildSignsInToGameCircleAndMergesItsScores()
+	{
+		TestGame.Fresh();
+		typeof(VersionInfo).GetProperty("PlatformAppStore").SetValue(VersionInfo.Instance, PlatformAppStore.AmazonAppStore);
+		AGSClient.TestSignIn("a-1", "Ragna");
+		TestGame.BootToMainMenu();
+		Assert.True(NORVEVOGameCircleManager.Instance.IsSignedIn);
+
+		AGSLeaderboardsClient.TestQueueScores(new List<AGSScore> {
+			new AGSScore { player = new AGSPlayer { alias = "Ulf", playerId = "a-2", avatarUrl = "file://" + TestGame.SaveFolder + "/ulf.png" }, rank = 1, scoreValue = 8000, scoreString = "8,000" } });
+		PlatformServices.Instance.LeaderboardManager.UpdateLeaderboard(MaxAxeGame.ScoreLeaderboardName);
+		Leaderboard board = PlatformServices.Instance.LeaderboardManager.GetLeaderboard(MaxAxeGame.ScoreLeaderboardName);
+		Assert.Equal("Ulf", board.Entries.First().Name);
+	}
+
+	[Fact]
 	public void J21_PermaRecordProgressIsSentToPlayGamesAsAchievementSteps()
 	{
 		TestGame.Fresh();
