@@ -55,12 +55,6 @@ public class DataJobsTests
 		return server;
 	}
 
-	/// <summary>A new start of the program on the same save folder.</summary>
-	static void Restart(string inFolder)
-	{
-		TestGame.Fresh();
-		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", inFolder);
-	}
 
 	/// <summary>Waits for files written on pool threads under a lock on inWriter, until the writes are done.</summary>
 	static void WaitForWrites(object inWriter, params string[] inPaths)
@@ -81,9 +75,16 @@ public class DataJobsTests
 		Assert.Equal(7, TuningVariables.Instance.MaximumVideosPerDay);
 		WaitForWrites(CachedBackendDataManager.Instance, Path.Combine(folder, "TuningVariables.cache"), Path.Combine(folder, "LUI.txt"));
 
-		Restart(folder);
+		TestGame.Restart();
 		TestGame.BootToMainMenu();
 		Assert.Equal(7, TuningVariables.Instance.MaximumVideosPerDay);
+
+		// An edited cache file fails its signature at the next start, and the bundled copy is used.
+		string cache = Path.Combine(folder, "TuningVariables.cache");
+		File.WriteAllText(cache, File.ReadAllText(cache).Replace("\"MaximumVideosPerDay\": 7", "\"MaximumVideosPerDay\": 9"));
+		TestGame.Restart();
+		TestGame.BootToMainMenu();
+		Assert.Equal(3, TuningVariables.Instance.MaximumVideosPerDay);
 	}
 
 	[Fact]
@@ -111,7 +112,7 @@ public class DataJobsTests
 		WaitForWrites(data, Path.Combine(folder, "lol.cat"));
 		Assert.DoesNotContain("Maxine", File.ReadAllText(Path.Combine(folder, "lol.cat")));
 
-		Restart(folder);
+		TestGame.Restart();
 		Assert.Equal("Maxine", PersistentPlayerData.Instance.PlayerSkin);
 		Assert.Equal(gold, PersistentPlayerData.Instance.PlayerBank[CurrencyType.Gold]);
 	}
@@ -126,11 +127,11 @@ public class DataJobsTests
 		string oldFile = Path.Combine(folder, "obj.lib");
 		File.WriteAllText(oldFile, DataSigner.Instance.GetHMAC1ForData(json) + "\n" + json);
 
-		Restart(folder);
+		TestGame.Restart();
 		Assert.Equal("Maxine", PersistentPlayerData.Instance.PlayerSkin);
 
 		File.WriteAllText(oldFile, DataSigner.Instance.GetHMAC1ForData(json) + "\n" + json.Replace("Maxine", "Maximus"));
-		Restart(folder);
+		TestGame.Restart();
 		Assert.True(string.IsNullOrEmpty(PersistentPlayerData.Instance.PlayerSkin));
 	}
 
@@ -192,7 +193,7 @@ public class DataJobsTests
 		PersistentPlayerData.Instance.Save();
 		WaitForWrites(PersistentPlayerData.Instance, Path.Combine(folder, "lol.cat"));
 
-		Restart(folder);
+		TestGame.Restart();
 		CheatManager cheats = CheatManager.Instance;
 		cheats.ShouldUseCurrencyOverride = true;
 		cheats.GoldCount = 777;
