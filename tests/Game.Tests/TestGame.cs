@@ -17,6 +17,8 @@ public static class TestGame
 
 	public static void Fresh()
 	{
+		SettleSaves();
+		if (SaveFolder != null && Directory.Exists(SaveFolder)) Directory.Delete(SaveFolder, true);
 		SaveFolder = Path.Combine(Path.GetTempPath(), "maxaxe-tests", Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(SaveFolder);
 		Restart();
