@@ -22,8 +22,8 @@ namespace UnityEngine
 		sealed class PendingLoad { public string Name; public bool Additive; public AsyncOperation Operation; }
 		static readonly List<PendingLoad> _loads = new List<PendingLoad>();
 
-		/// <summary>One frame: time moves on; pending level loads; Start for scripts that have not started; Update;
-		/// coroutines (next frame, WaitForSeconds, WWW, level loads); Invoke timers; LateUpdate; OnGUI; WaitForEndOfFrame;
+		/// <summary>One frame: time moves on; pending level loads; Start for scripts that have not started; trigger
+		/// contacts; Update; coroutines (next frame, WaitForSeconds, WWW, level loads); Invoke timers; LateUpdate; OnGUI; WaitForEndOfFrame;
 		/// then the objects destroyed during the frame go.</summary>
 		public static void Step()
 		{
@@ -33,6 +33,7 @@ namespace UnityEngine
 			foreach (PendingLoad load in loads) Load(load);
 
 			foreach (MonoBehaviour mb in Running()) if (!mb._started && mb._onEnabled) Start(mb);
+			Physics.RaiseTriggerContacts();
 			foreach (MonoBehaviour mb in Running())
 			{
 				if (!mb._onEnabled) continue;
@@ -71,8 +72,8 @@ namespace UnityEngine
 		}
 
 		/// <summary>For tests: destroys every object at once (OnDisable/OnDestroy run), clears pending loads, destroys,
-		/// coroutines, invokes and the Resources cache, sets time back to 0, makes PlayerPrefs read its file again
-		/// and clears the log callback. Scenes and FrameStep stay.</summary>
+		/// coroutines, invokes, trigger contacts and the Resources cache, sets time back to 0, makes PlayerPrefs read its
+		/// file again and clears the log callback. Scenes and FrameStep stay.</summary>
 		public static void Reset()
 		{
 			foreach (GameObject go in Lifecycle.Live.ToArray())
@@ -86,6 +87,7 @@ namespace UnityEngine
 			Time.Reset();
 			Application.Reset();
 			Input.Reset();
+			Physics.ResetContacts();
 		}
 
 		/// <summary>Enabled scripts on active scene objects, in creation order.</summary>

@@ -31,8 +31,8 @@ public class RunJobsTests
 	}
 
 	/// <summary>
-	/// A finger goes down just ahead of the player, drags to past the last target and lifts; as the physics
-	/// would, the flying axe's trigger meets each target it passes. Returns once the axe is back in the pool.
+	/// A finger goes down just ahead of the player, drags to past the last target and lifts; the flying axe's
+	/// trigger meets each target it passes. Returns once the axe is back in the pool.
 	/// </summary>
 	static void Throw(Player inPlayer, params PlayerOrAxeTarget[] inTargets)
 	{
@@ -47,28 +47,16 @@ public class RunJobsTests
 		Axe axe = inPlayer.CockedAxe;
 		Assert.NotNull(axe);
 		Input.SetTouches();
-		var hit = new HashSet<PlayerOrAxeTarget>();
-		Assert.True(EngineHost.RunUntil(() =>
-		{
-			foreach (PlayerOrAxeTarget target in inTargets)
-			{
-				if (!hit.Contains(target) && (axe.transform.position - target.transform.position - Vector3.up).magnitude < 1f)
-				{
-					hit.Add(target);
-					axe.OnTriggerEnter(target.collider);
-				}
-			}
-			return !axe.gameObject.activeSelf;
-		}, 100));
-		Assert.Equal(inTargets.Length, hit.Count);
+		Assert.True(EngineHost.RunUntil(() => !axe.gameObject.activeSelf, 100));
 	}
 
-	/// <summary>Monsters run into the player (the physics' trigger) until it dies, then the fall-over runs out.</summary>
+	/// <summary>Monsters run into the player until it dies, then the fall-over runs out.</summary>
 	static void Die(Player inPlayer)
 	{
 		for (int i = 0; i < 20 && !inPlayer.IsDead; i++)
 		{
-			inPlayer.OnTriggerEnter(Place<Monster>("Slime", inPlayer.transform.position).collider);
+			Place<Monster>("Slime", inPlayer.transform.position);
+			EngineHost.Step();
 		}
 		Assert.True(inPlayer.IsDead);
 		EngineHost.RunFrames((int)(MaxAxeGame.Instance.DurationBeforeGameOverUI / EngineHost.FrameStep) + 2);
@@ -107,7 +95,7 @@ public class RunJobsTests
 
 		Vector3 at = player.transform.position;
 		Monster slime = Place<Monster>("Slime", at + new Vector3(0f, 0f, -6f));
-		Coin coin = Place<Coin>("Coin", at + new Vector3(0f, 0f, -8f));
+		Coin coin = Place<Coin>("Coin", at + new Vector3(0f, 0f, -12f));
 		EngineHost.Step();
 		Throw(player, slime);
 		Assert.True(slime.IsAlive);
@@ -136,11 +124,7 @@ public class RunJobsTests
 		Assert.True(EngineHost.RunUntil(() => Object.FindObjectsOfType<LevelBase>().Length == 2, 100));
 		WalkingStreamingContext walking = (WalkingStreamingContext)ProceduralStreamingManager.Instance.ProcStreamCtx;
 		walking.ForceNextEvent(walking.TileSet.GetEvent("Mammoth"), true);
-		RunningMountStartTrigger trigger = null;
-		Assert.True(EngineHost.RunUntil(() => (trigger = Object.FindObjectsOfType<RunningMountStartTrigger>().FirstOrDefault(t => t.gameObject.activeInHierarchy)) != null
-			&& (trigger.transform.position - player.transform.position).magnitude < 1f, 2000));
-		trigger.OnTriggerEnter(player.collider);
-		Assert.True(EngineHost.RunUntil(() => player.Mount != null, 300));
+		Assert.True(EngineHost.RunUntil(() => player.Mount != null, 2300));
 		RunningMount mount = player.Mount;
 		Assert.True(EngineHost.RunUntil(() => Object.FindObjectOfType<NGUIPopupMenu>() != null, 30));
 		Object.FindObjectOfType<NGUIPopupMenu>().HandleOption0(); // the first ride's instructions
