@@ -125,6 +125,7 @@ namespace UnityEngine
 			{
 				object copy = RuntimeHelpers.GetUninitializedObject(t);
 				CopyFields(value, copy, map, depth + 1);
+				Serialization.CopyExplicitNulls(value, copy);
 				return copy;
 			}
 			return value;

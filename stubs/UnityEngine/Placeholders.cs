@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine (UnityEngine): placeholders for serialized references. Unity fills public and
 // [SerializeField] fields from scene and prefab data that we do not have; when the stand-in creates a scene root or
-// a Resources asset, each such field still null gets something of its type:
+// a Resources asset, each such field still null (and not set to null by the data) gets something of its type:
 // - a component already in the scene (scene roots only), else a new inactive GameObject carrying that component
 //   (its own fields filled the same way, to a depth limit), a blank inactive GameObject, or a blank asset;
 // - an empty list or array, a new [Serializable] object (filled the same way), "" for a string.
@@ -60,6 +60,7 @@ namespace UnityEngine
 				}
 				if (value == null)
 				{
+					if (Serialization.IsExplicitNull(target, f.Name)) continue;
 					value = Make(f.FieldType, f.Name, ctx, depth);
 					if (value == null) continue;
 					f.SetValue(target, value);

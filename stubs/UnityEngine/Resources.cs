@@ -4,7 +4,8 @@
 // - a ScriptableObject type (or, untyped, the ScriptableObject class named like the path's last part): an instance
 //   whose fields come from <path>.json (field name -> value) when it exists, the rest filled with placeholders;
 // - GameObject: a prefab from <path>.json {"components": {"Type": {fields}}, "children": {"name": {same}}, "active": bool, "tag": name}
-//   (a blank one when there is no file); a component type gives that component of the prefab;
+//   (a blank one when there is no file); a child with "prefab": path is a copy of that prefab, its own "components"
+//   overriding the copy's values; a component type gives that component of the prefab;
 // - other assets (Texture2D, AudioClip, Material, Font, Mesh ...): a blank instance.
 // In the data, a string stands for a UnityEngine.Object: in a prefab, the name (or a/b path) of one of its own
 // objects; otherwise (or failing that) the Resources path of an asset.
@@ -126,6 +127,8 @@ namespace UnityEngine
 				{
 					GameObject child = new GameObject(c.Name, true);
 					child._transform.Attach(go._transform);
+					JsonElement? nested = c.Value.TryGetProperty("prefab", out part) ? ReadJson(part.GetString()) : null;
+					if (nested.HasValue) Build(child, nested.Value, fields);
 					Build(child, c.Value, fields);
 				}
 		}

@@ -16,6 +16,21 @@ namespace UnityEngine
 		static readonly Dictionary<Type, List<FieldInfo>> _serialized = new Dictionary<Type, List<FieldInfo>>();
 		static readonly Dictionary<Type, Type> _concrete = new Dictionary<Type, Type>();
 		static Dictionary<string, List<Type>> _byName;
+		/// <summary>Per object, the reference fields that its data set to null: "None" in Unity, so no placeholder.</summary>
+		static readonly ConditionalWeakTable<object, HashSet<string>> _explicitNulls = new ConditionalWeakTable<object, HashSet<string>>();
+
+		internal static bool IsExplicitNull(object target, string field)
+		{
+			HashSet<string> fields;
+			return _explicitNulls.TryGetValue(target, out fields) && fields.Contains(field);
+		}
+
+		/// <summary>A copy of a [Serializable] object keeps the original's "None" references.</summary>
+		internal static void CopyExplicitNulls(object from, object to)
+		{
+			HashSet<string> fields;
+			if (_explicitNulls.TryGetValue(from, out fields)) _explicitNulls.AddOrUpdate(to, fields);
+		}
 		static int _assemblyCount;
 
 		/// <summary>Fields Unity would serialize: public or [SerializeField], not static, readonly, const or [NonSerialized],
@@ -123,7 +138,12 @@ namespace UnityEngine
 				{
 					FieldInfo field = null;
 					for (Type t = type; field == null && t != null; t = t.BaseType) field = t.GetField(p.Name, Declared);
-					if (field != null) { field.SetValue(target, FromJson(p.Value, field.FieldType, prefab)); continue; }
+					if (field != null)
+					{
+						field.SetValue(target, FromJson(p.Value, field.FieldType, prefab));
+						if (p.Value.ValueKind == JsonValueKind.Null) _explicitNulls.GetOrCreateValue(target).Add(field.Name);
+						continue;
+					}
 					PropertyInfo prop = type.GetProperty(p.Name, BindingFlags.Instance | BindingFlags.Public);
 					if (prop != null && prop.CanWrite) { prop.SetValue(target, FromJson(p.Value, prop.PropertyType, prefab)); continue; }
 					Debug.LogWarning(type.Name + " has no field " + p.Name);

@@ -15,7 +15,8 @@ public class ProgressJobsTests
 		Player player = StartFirstRun();
 		EngineHost.RunFrames(60);
 		KillSlime(player);
-		Spawn<Coin>("Coin", player).HandleHitByPlayer(player);         // the player walks into a coin
+		Coin coin = Spawn<Coin>("Coin", player);
+		Assert.True(EngineHost.RunUntil(() => !coin.IsAlive, 100));   // the player walks into it
 		player.TakeDamage(1000, null);
 		Assert.True(EngineHost.RunUntil(() => MenuManager.Instance.TopMenu is NGUIMissionUpdateMenu, 300));
 
@@ -23,7 +24,7 @@ public class ProgressJobsTests
 		Assert.True(player.Score > 0 && player.DistanceTravelled > 0);
 		Assert.Equal((long)player.Score, data.HighScore);
 		Assert.True(data.LastGame.DidBeatHighScore && data.LastGame.DidBeatMaxDistance && data.LastGame.DidBeatMaxKillCount);
-		Assert.Equal(1, data.PermaRecord.TotalKillCount);
+		Assert.Equal(3, data.PermaRecord.TotalKillCount);   // the tutorial's two slimes and this one
 		Assert.Equal(1, data.PlayerBank.GetCurrentValue(CurrencyType.Gold));
 		Assert.True(data.MissionDataTracker.ActiveMissionData[0].IsComplete());   // HandleDeath ends the first game's mission
 
@@ -88,7 +89,7 @@ public class ProgressJobsTests
 		Player player = StartFirstRun();
 		PersistentPlayerData data = PersistentPlayerData.Instance;
 		MissionDataTracker missions = data.MissionDataTracker;
-		for (int i = 0; i < 4; i++) KillSlime(player);
+		for (int i = 0; i < 2; i++) KillSlime(player);   // after the tutorial's two
 		Assert.False(missions.ActiveMissionData[0].IsComplete());   // SlimeKill01: kill 5 slimes
 		KillSlime(player);
 		Assert.True(missions.ActiveMissionData[0].IsComplete());
@@ -143,11 +144,7 @@ public class ProgressJobsTests
 		Player player = PlayFromTheShop();
 		Assert.Equal("Saga2", SagaManager.Instance.CurrentSagaLevel.ID);
 
-		SagaLevelEnder ender = null;
-		Assert.True(EngineHost.RunUntil(() => (ender = Object.FindObjectOfType<SagaLevelEnder>()) != null, 3000));
-		Assert.True(EngineHost.RunUntil(() => Vector3.Distance(player.transform.position, ender.transform.position) < 1, 3000));
-		ender.OnTriggerEnter(player.collider);
-		Assert.True(EngineHost.RunUntil(() => MenuManager.Instance.TopMenu is SagaLevelCompleteMenu, 300));
+		Assert.True(EngineHost.RunUntil(() => MenuManager.Instance.TopMenu is SagaLevelCompleteMenu, 6000));
 
 		UserSagaLevelData record = PersistentPlayerData.Instance.GetUserSagaLevelData("Saga2");
 		Assert.Equal(1, record.StarCount);   // score 300 met; 5 kills and combos not
@@ -188,8 +185,10 @@ public class ProgressJobsTests
 		Tutorial tutorial = Object.FindObjectOfType<Tutorial>();
 		Assert.True(GameClock.Instance.IsPaused);   // stage 0 waits for the Okay of its popup
 		Object.FindObjectOfType<NGUIPopupMenu>().HandleOption0();
-		Assert.True(EngineHost.RunUntil(() => tutorial == null, 300));   // stage 1 goes on by itself and ends the tutorial
 		Assert.False(GameClock.Instance.IsPaused);
+		Monster[] slimes = SwipeThroughTheTutorialSlimes();   // stage 1 needs both killed by one throw
+		Assert.True(EngineHost.RunUntil(() => tutorial == null, 300));   // then stage 2 goes on by itself and ends the tutorial
+		Assert.All(slimes, slime => Assert.False(slime.IsAlive));
 		Assert.Equal(TutorialStage.NeverPlayed, PersistentPlayerData.Instance.TutorialStage);
 
 		MaxAxeGame.Instance.Player.TakeDamage(1000, null);
@@ -215,8 +214,23 @@ public class ProgressJobsTests
 		Program.Press("DoPlay");
 		Assert.True(EngineHost.RunUntil(() => Object.FindObjectOfType<NGUIPopupMenu>() != null, 300));
 		Object.FindObjectOfType<NGUIPopupMenu>().HandleOption0();
+		SwipeThroughTheTutorialSlimes();
 		EngineHost.RunFrames(30);
 		return MaxAxeGame.Instance.Player;
+	}
+
+	/// <summary>Once the tutorial's throw stage has put its slimes ahead, a finger drawn from the player up through them.</summary>
+	static Monster[] SwipeThroughTheTutorialSlimes()
+	{
+		Assert.True(EngineHost.RunUntil(() => Object.FindObjectsOfType<Monster>().Length == 2 && !MaxAxeGame.Instance.Player.IsCockBlocked, 60));
+		Monster[] slimes = Object.FindObjectsOfType<Monster>();
+		for (int i = 0; i <= 5; i++)
+		{
+			Input.SetTouches(new Touch { position = new Vector2(320f, 480f + 84f * i) });
+			EngineHost.Step();
+		}
+		Input.SetTouches();
+		return slimes;
 	}
 
 	/// <summary>A fresh game at the main menu of a player who bought the helmet and the axe before.</summary>
