@@ -226,6 +226,8 @@ public class NGUIMainMenu : BaseMenu {
 					} else if( (PlatformServices.Instance.Ads.IsVideoAvailableForItem(ItemManager.Instance.GetItemByID("RuntimeCurrencyGiver")) == true) || (TuningVariables.Instance.IsVideoAdAllowed == false) ) {
 						//Video is available	or ads are disabled, will still show	login	for soft currency though
 						MenuManager.Instance.PushMenu("NGUI Login Bonus Popup", MenuTransitionType.ScrollInFromRight);
+					} else {
+						PersistentPlayerData.Instance.NeedsToShowDailyLoginBonus = true;
 					}
 				} else if( SocialMessageManager.Instance.NewMessageCount > 0 ) {
 					InboxMenu menu = MenuManager.Instance.PushMenu("NGUI InboxMenu", MenuTransitionType.ScrollInFromRight) as InboxMenu;

@@ -208,8 +208,12 @@ public class MenuJobsTests
 		BootWithTimeServer(DateTimeOffset.UtcNow.AddDays(-4));
 		Assert.True(EngineHost.RunUntil(() => MenuManager.Instance.TopMenu is LoginBonusErrorMenu, 600));
 
-		// A true time: day 3 of the calendar (one Rez) is granted on accept and recorded.
+		// A true time: the bonus waits for the rewarded video that can double it, then day 3 of the calendar (one Rez)
+		// is granted on accept and recorded.
 		BootWithTimeServer(DateTimeOffset.UtcNow);
+		EngineHost.RunFrames(60);
+		Assert.IsType<NGUIMainMenu>(MenuManager.Instance.TopMenu);
+		TabTale.Plugins.PSDK.PSDKMgr.TestRewardedAdReady = true;
 		Assert.True(EngineHost.RunUntil(() => MenuManager.Instance.TopMenu is LoginBonusMenu, 600));
 		player = PersistentPlayerData.Instance;
 		int rez = player.PlayerBank[CurrencyType.Rez];
@@ -302,8 +306,7 @@ public class MenuJobsTests
 		return player;
 	}
 
-	/// <summary>A new start of the game with the time server answering inTime, signed, and a rewarded video ready
-	/// (the main menu offers the bonus only when the video that can double it is there).</summary>
+	/// <summary>A new start of the game with the time server answering inTime, signed.</summary>
 	static void BootWithTimeServer(DateTimeOffset inTime)
 	{
 		string time = inTime.ToUnixTimeSeconds().ToString();
@@ -312,7 +315,6 @@ public class MenuJobsTests
 		{
 			TestGame.Restart();
 			Environment.SetEnvironmentVariable("UNITY_HOST_MAP", "cdn.example=http://127.0.0.1:9;jenkins.example=http://127.0.0.1:9;time.example=" + server.Url);
-			TabTale.Plugins.PSDK.PSDKMgr.TestRewardedAdReady = true;
 			Application.LoadLevel("Loader");
 			Assert.True(EngineHost.RunUntil(() => MenuManager.Instance.TopMenu is NGUIMainMenu, 600));
 			EngineHost.RunFrames(5);
