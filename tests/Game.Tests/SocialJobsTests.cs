@@ -161,6 +161,13 @@ public class SocialJobsTests
 		ArriveFromAnotherDevice(cloud, true);
 		Assert.IsType<DataChoiceDialog>(MenuManager.Instance.TopMenu);
 		Assert.Same(local, PersistentPlayerData.Instance);
+
+		// The player picks the cloud copy (the second summary) and confirms it: it is loaded.
+		Assert.True(Program.Press("DataChoiceElement[1].HandleButtonPressed"));
+		EngineHost.RunFrames(10);
+		Assert.True(Program.Press("HandleConfirmButton"));
+		Assert.True(EngineHost.RunUntil(() => MenuManager.Instance.TopMenu is NGUIMainMenu, 300));
+		Assert.Equal(2, PersistentPlayerData.Instance.PlayerLevelNum);
 	}
 
 	[Fact]
