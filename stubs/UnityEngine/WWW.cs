@@ -45,9 +45,11 @@ namespace UnityEngine
 		{
 			try
 			{
-				if (target.StartsWith("file://", StringComparison.OrdinalIgnoreCase))
+				if (target.StartsWith("file:", StringComparison.OrdinalIgnoreCase))
 				{
-					_bytes = File.ReadAllBytes(new Uri(target).LocalPath);
+					// A local path, however many slashes come after "file:".
+					string path = Uri.UnescapeDataString(target.Substring("file:".Length).TrimStart('/'));
+					_bytes = File.ReadAllBytes(Path.IsPathRooted(path) ? path : "/" + path);
 					return;
 				}
 				using (HttpRequestMessage request = new HttpRequestMessage(postData != null ? HttpMethod.Post : HttpMethod.Get, target))

@@ -74,6 +74,7 @@ public class SocialJobsTests
 		Assert.Equal(new[] { "Olaf", "Astrid", "Gina", "Sven", "Helga", "Bjorn" }, board.Entries.Select(e => e.Name));
 		Assert.Equal(3000L, PersistentPlayerData.Instance.HighScore);
 		Assert.Equal(3, PersistentPlayerData.Instance.PreviousRankOnLeaderboard);
+		Assert.Equal(4, UnityEngine.Object.FindObjectsOfType<UITexture>().Length);   // the default pictures, from StreamingAssets
 
 		long submitted = 0;
 		GPGManager.submitScoreSucceededEvent += (id, data) => submitted = (long)data["score"];
