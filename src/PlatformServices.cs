@@ -35,6 +35,7 @@ internal class PlatformServices
 			const bool haveVideoAds = true;
 			if (Application.platform == RuntimePlatform.Android && haveVideoAds) {
 				Ads.AddVideoAdProvider (NSEPSDK.Instance);
+				Ads.AddBannerAdProvider (NSEPSDK.Instance);
 			}
 			Ads.AddStaticAdProvider (NORVEVOChartboost.Instance);
 			Ads.AddMoreAppsProvider (NORVEVOChartboost.Instance);
@@ -64,6 +65,7 @@ internal class PlatformServices
 			IAPManager = new IAPManagerAmazon ();
 			if (Application.platform == RuntimePlatform.Android) {
 				Ads.AddVideoAdProvider (NSEPSDK.Instance);
+				Ads.AddBannerAdProvider (NSEPSDK.Instance);
 			}
 			Ads.AddStaticAdProvider (NORVEVOAmazonAds.Instance);
 			Ads.AddStaticAdProvider (NORVEVOChartboost.Instance);

@@ -47,6 +47,7 @@ public static class SdkStandIn
 		AdColony.TestMakeV4VCAvailable(false);
 		Kamcord.ResetStandIn();
 		TabTale.Plugins.PSDK.PSDKMgr.TestRewardedAdReady = false;
+		TabTale.Plugins.PSDK.PSDKMgr.TestBannerReady = false;
 	}
 }
 

@@ -1,4 +1,4 @@
-// Stand-in for the TabTale PSDK (namespace TabTale.Plugins.PSDK): set up, but no rewarded ad or banner is ever available unless a test makes a rewarded ad ready.
+// Stand-in for the TabTale PSDK (namespace TabTale.Plugins.PSDK): set up, but no rewarded ad or banner is ever available unless a test makes one ready.
 using System;
 
 namespace TabTale.Plugins.PSDK
@@ -25,6 +25,9 @@ namespace TabTale.Plugins.PSDK
 		/// its end (will-show, should-reward, did-close).</summary>
 		public static bool TestRewardedAdReady;
 
+		/// <summary>Test hook: only a test sets this. While true a banner is loaded, so Show puts it on screen.</summary>
+		public static bool TestBannerReady;
+
 		readonly RewardedAds _RewardedAds = new RewardedAds();
 		readonly Banners _Banners = new Banners();
 
@@ -50,12 +53,13 @@ namespace TabTale.Plugins.PSDK
 			}
 		}
 
-		/// <summary>No banner is ever loaded, so none is shown.</summary>
+		/// <summary>A banner shows only when one is loaded (never, unless a test says so).</summary>
 		class Banners : IPsdkBanners
 		{
-			public void Show() { }
-			public void Hide() { }
-			public bool IsActive() { return false; }
+			bool _IsActive;
+			public void Show() { _IsActive = TestBannerReady; }
+			public void Hide() { _IsActive = false; }
+			public bool IsActive() { return _IsActive; }
 		}
 	}
 

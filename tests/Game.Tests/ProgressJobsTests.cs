@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using SimpleJSON;
+using TabTale.Plugins.PSDK;
 using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
@@ -155,10 +156,13 @@ public class ProgressJobsTests
 	public void J23_TheBookListsItsChaptersAndTheEntriesOfOne()
 	{
 		TestGame.Fresh();
+		PSDKMgr.TestBannerReady = true;
 		TestGame.BootToMainMenu();
 		Program.Press("GotoGuide");
 		Assert.True(EngineHost.RunUntil(() => MenuManager.Instance.TopMenu is BookMenu, 300));
 		EngineHost.Step();
+		IPsdkBanners banner = PSDKMgr.Instance.GetBannersService();
+		Assert.True(banner.IsActive());   // the book's banner ad
 
 		ChapterEntry[] chapters = Active<ChapterEntry>();
 		Assert.Equal(new[] { "Areas", "Pickups", "Threats" }, chapters.Select(c => c.GetComponentInChildren<UILabel>().text));
@@ -172,6 +176,7 @@ public class ProgressJobsTests
 
 		Program.Press("GoBack");
 		Assert.True(EngineHost.RunUntil(() => MenuManager.Instance.TopMenu is NGUIMainMenu, 300));
+		Assert.False(banner.IsActive());
 	}
 
 	[Fact]
