@@ -703,6 +703,7 @@ public class Player : PlayerBase
 
         }
         HandleInput();
+        HandleKeyboardInput();
         UpdatePickupAttraction();
         Invulnerability.Update();
         ScoreDoubler.Update();

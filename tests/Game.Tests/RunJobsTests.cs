@@ -142,6 +142,13 @@ public class RunJobsTests
 		Input.SetMouseButton(0, false);
 		EngineHost.RunFrames(10);
 		Assert.True(mount.transform.position.y > 1f);
+		// Back on the ground, the W key jumps as well.
+		Assert.True(EngineHost.RunUntil(() => mount.transform.position.y < 0.01f, 100));
+		Input.SetKey(KeyCode.W, true);
+		EngineHost.Step();
+		Input.SetKey(KeyCode.W, false);
+		EngineHost.RunFrames(10);
+		Assert.True(mount.transform.position.y > 1f);
 
 		// The ride ends when its life runs out: the player rolls off and walks on, with the ride's distance kept.
 		Assert.True(EngineHost.RunUntil(() => player.Mount == null, 3000));
