@@ -210,8 +210,13 @@ public class CheatManager : ScriptableObject
 	{
 		get
 		{
-			// Always an empty string, never null.
+			// Never null: a level named for the mammoth ("Start_Mammoth", the test button's level) starts
+			// in the procedural Mammoth event's context, every other level in none.
 			string ret = string.Empty; 
+			if (Application.loadedLevelName.EndsWith("Mammoth"))
+			{
+				ret = "Mammoth";
+			}
 			return ret;
 		}
 	}

@@ -493,6 +493,7 @@ public class ProceduralStreamingManager : MonoBehaviour
             else
             {
                 InitProceduralStreamingContextFromDefaults();
+                PushCheatContextIfNecessary();
             }
         }
         else

@@ -116,15 +116,14 @@ public class RunJobsTests
 	}
 
 	[Fact]
-	public void J6_TheMammothEventsTriggerBringsAMountToRideTiltToSteerTapToJumpThenDismountWithItsDistance()
+	public void J6_TheTestMammothLevelBringsAMountToRideTiltToSteerTapToJumpThenDismountWithItsDistance()
 	{
-		Player player = StartRun();
-		// The streaming's Mammoth event (it comes up at random among the events), once the first tile is in: its
-		// entrance tile holds the start trigger.
-		Assert.True(EngineHost.RunUntil(() => Object.FindObjectsOfType<LevelBase>().Length == 2, 100));
-		WalkingStreamingContext walking = (WalkingStreamingContext)ProceduralStreamingManager.Instance.ProcStreamCtx;
-		walking.ForceNextEvent(walking.TileSet.GetEvent("Mammoth"), true);
-		Assert.True(EngineHost.RunUntil(() => player.Mount != null, 2300));
+		TestGame.Fresh();
+		TestGame.BootToMainMenu();
+		// Start_Mammoth holds the start trigger, and its streaming begins in the procedural Mammoth event's context.
+		Program.Press("DoTestMammoth");
+		Assert.True(EngineHost.RunUntil(() => MaxAxeGame.Instance != null && MaxAxeGame.Instance.Player.Mount != null, 300));
+		Player player = MaxAxeGame.Instance.Player;
 		RunningMount mount = player.Mount;
 		Assert.True(EngineHost.RunUntil(() => Object.FindObjectOfType<NGUIPopupMenu>() != null, 30));
 		Object.FindObjectOfType<NGUIPopupMenu>().HandleOption0(); // the first ride's instructions
@@ -155,6 +154,7 @@ public class RunJobsTests
 		Assert.True(player.MammothDistance > 100f);
 		Assert.True(player.PermaRecord.GetValue(TypeHasher.GetHash(MiscType.Distance, MiniGameType.RunningMount)) > 100);
 		Assert.True(EngineHost.RunUntil(() => !mount, 200));
+		Assert.Null(Object.FindObjectOfType<MountHUD>());
 		float distance = player.DistanceTravelled;
 		EngineHost.RunFrames(30);
 		Assert.True(player.DistanceTravelled > distance);
