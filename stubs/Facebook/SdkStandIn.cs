@@ -1,6 +1,7 @@
 // Stand-in helper shared by the SDK stand-ins (no such class in any SDK): answers on the next frame, and a reset for tests.
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 using UnityEngine;
 
 /// <summary>Stand-in only. Holds SDK answers that must come after the calling code has returned (as from a real service).</summary>
@@ -32,8 +33,8 @@ public static class SdkStandIn
 	internal static void DropPending() { _Pending.Clear(); }
 
 	/// <summary>Test hook: only a test calls this. Puts every SDK stand-in back to its start state
-	/// (nobody signed in, no ads, store unpaid, queues and logs empty). Handlers the game attached stay,
-	/// except Play Games' and Google billing's (their managers are rebuilt with the game's statics and attach them again).</summary>
+	/// (nobody signed in, no ads, store unpaid, queues and logs empty, no handlers: the game's SDK managers are
+	/// rebuilt with its statics and attach theirs again).</summary>
 	public static void TestReset()
 	{
 		_Pending.Clear();
@@ -48,6 +49,11 @@ public static class SdkStandIn
 		Kamcord.ResetStandIn();
 		TabTale.Plugins.PSDK.PSDKMgr.TestRewardedAdReady = false;
 		TabTale.Plugins.PSDK.PSDKMgr.TestBannerReady = false;
+		TabTale.Plugins.PSDK.PsdkRewardedAdsListnerService.ResetStandIn();
+		foreach (Type type in typeof(SdkStandIn).Assembly.GetTypes())
+			if (type.Namespace != "UnityEngine")
+				foreach (EventInfo e in type.GetEvents(BindingFlags.Public | BindingFlags.Static))
+					type.GetField(e.Name, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 	}
 }
 

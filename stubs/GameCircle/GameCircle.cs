@@ -152,8 +152,8 @@ public static class AGSAchievementsClient
 	public static void ShowAchievementsOverlay() { }
 }
 
-/// <summary>A synced string: the local value, the value in the cloud, and a conflict flag set when the
-/// cloud brought a different value while a local one existed.</summary>
+/// <summary>A synced string: the local value, the value in the cloud, and a conflict flag (no other device
+/// writes to this cloud, so no conflict arises).</summary>
 public class AGSSyncableDeveloperString
 {
 	string _Value;
@@ -176,15 +176,6 @@ public class AGSSyncableDeveloperString
 	{
 		if (!_InConflict)
 			_CloudValue = _Value;
-	}
-
-	internal void ReceiveFromCloud(string inValue)
-	{
-		_CloudValue = inValue;
-		if (string.IsNullOrEmpty(_Value) || _Value == inValue)
-			_Value = inValue;
-		else
-			_InConflict = true;
 	}
 }
 
@@ -233,16 +224,6 @@ public static class AGSWhispersyncClient
 		Action done = _HasSynchronized ? OnDataUploadedToCloudEvent : OnFirstSynchronizeEvent;
 		_HasSynchronized = true;
 		if (done != null) done();
-	}
-
-	/// <summary>Test hook: only a test calls this. Another device put inValue under inName in the cloud:
-	/// taken as the local value when there is none (or the same), else the string is in conflict.
-	/// When the service is ready, new-cloud-data is reported at once.</summary>
-	public static void TestReceiveCloudValue(string inName, string inValue)
-	{
-		_GameData.getDeveloperString(inName).ReceiveFromCloud(inValue);
-		if (AGSClient.IsServiceReady() && OnNewCloudDataEvent != null)
-			OnNewCloudDataEvent();
 	}
 
 	internal static void ResetStandIn()

@@ -42,13 +42,6 @@ public static class GoogleIABManager
 	internal static void RaiseBillingSupported() { if (billingSupportedEvent != null) billingSupportedEvent(); }
 
 	// A new process starts with no handlers; the game's IAPManagerGoogle attaches them again when it is built.
-	internal static void ResetHandlers()
-	{
-		billingSupportedEvent = null; billingNotSupportedEvent = null; queryInventorySucceededEvent = null; queryInventoryFailedEvent = null;
-		purchaseCompleteAwaitingVerificationEvent = null; purchaseSucceededEvent = null; purchaseFailedEvent = null;
-		consumePurchaseSucceededEvent = null; consumePurchaseFailedEvent = null;
-	}
-
 	internal static void RaiseInventory(List<GooglePurchase> inPurchases, List<GoogleSkuInfo> inSkus)
 	{
 		if (queryInventorySucceededEvent != null) queryInventorySucceededEvent(inPurchases, inSkus);
@@ -152,6 +145,5 @@ public static class GoogleIAB
 		_Owned.Clear();
 		_PayNext = false;
 		_NextOrderId = null;
-		GoogleIABManager.ResetHandlers();
 	}
 }

@@ -52,16 +52,6 @@ public static class GPGManager
 	public static event Action<string> SaveSavedGameFailedEvent;
 
 	// A new process starts with no handlers; the game's NSEGPGSManager attaches them again when it is built.
-	internal static void ResetHandlers()
-	{
-		authenticationSucceededEvent = null; authenticationFailedEvent = null; licenseCheckFailedEvent = null;
-		submitScoreSucceededEvent = null; submitScoreFailedEvent = null; loadScoresSucceededEvent = null; loadScoresFailedEvent = null;
-		unlockAchievementSucceededEvent = null; unlockAchievementFailedEvent = null;
-		incrementAchievementSucceededEvent = null; incrementAchievementFailedEvent = null; profileImageLoadedAtPathEvent = null;
-		LoadSavedGameSucceededEvent = null; LoadSavedGameFailedEvent = null; SavedGameConflictEvent = null;
-		ResolveSavedGameFailedEvent = null; SaveSavedGameSucceededEvent = null; SaveSavedGameFailedEvent = null;
-	}
-
 	internal static void Authenticated(bool inOk, string inPlayerIdOrError)
 	{
 		Action<string> handler = inOk ? authenticationSucceededEvent : authenticationFailedEvent;
@@ -230,7 +220,6 @@ public static class PlayGameServices
 		_QueuedScores.Clear();
 		_AchievementProgress.Clear();
 		GPSavedGames.ResetStandIn();
-		GPGManager.ResetHandlers();
 	}
 
 	// The error to answer with, or null when signed in.

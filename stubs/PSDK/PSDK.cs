@@ -69,6 +69,9 @@ namespace TabTale.Plugins.PSDK
 		static PsdkRewardedAdsListnerService _Instance;
 		public static PsdkRewardedAdsListnerService Instance { get { return _Instance ?? (_Instance = new PsdkRewardedAdsListnerService()); } }
 
+		/// <summary>A new listener, with none of the handlers the game attached.</summary>
+		internal static void ResetStandIn() { _Instance = null; }
+
 		public event Action adIsReadyEvent;
 		public event Action adIsNotReadyEvent;
 		public event Action adWillShowEvent;

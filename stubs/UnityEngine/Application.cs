@@ -20,8 +20,8 @@ namespace UnityEngine
 
 		/// <summary>A release build on a device.</summary>
 		public static bool isEditor { get { return false; } }
-		public static bool isPlaying { get { return true; } }
-		public static bool genuine { get { return true; } }
+		/// <summary>The stand-in is not the genuine build, so it does not pass the anti-tamper check.</summary>
+		public static bool genuine { get { return false; } }
 		public static int targetFrameRate { get; set; } = -1;
 
 		/// <summary>UNITY_PLATFORM (a RuntimePlatform name), Android by default.</summary>
@@ -80,7 +80,6 @@ namespace UnityEngine
 		/// <summary>Replaces the scene at the start of the next frame (EngineHost.Scenes names the levels).</summary>
 		public static void LoadLevel(string name) { EngineHost.RequestLoad(name, false); }
 		public static AsyncOperation LoadLevelAsync(string levelName) { return EngineHost.RequestLoad(levelName, false); }
-		public static void LoadLevelAdditive(string name) { EngineHost.RequestLoad(name, true); }
 		public static AsyncOperation LoadLevelAdditiveAsync(string levelName) { return EngineHost.RequestLoad(levelName, true); }
 
 		internal static void Reset()

@@ -29,12 +29,12 @@ namespace UnityEngine
 			_gameObject.BroadcastMessage(methodName, parameter, options);
 		}
 
-		public AudioSource audio { get { return GetComponent<AudioSource>(); } }
-		public Animation animation { get { return GetComponent<Animation>(); } }
-		public Renderer renderer { get { return GetComponent<Renderer>(); } }
-		public Collider collider { get { return GetComponent<Collider>(); } }
-		public Camera camera { get { return GetComponent<Camera>(); } }
-		public ParticleSystem particleSystem { get { return GetComponent<ParticleSystem>(); } }
+		public AudioSource audio { get { return _gameObject.audio; } }
+		public Animation animation { get { return _gameObject.animation; } }
+		public Renderer renderer { get { return _gameObject.renderer; } }
+		public Collider collider { get { return _gameObject.collider; } }
+		public Camera camera { get { return _gameObject.camera; } }
+		public ParticleSystem particleSystem { get { return _gameObject.particleSystem; } }
 	}
 
 	public class Behaviour : Component

@@ -23,8 +23,6 @@ namespace UnityEngine
 		public Plane(Vector3 inNormal, Vector3 inPoint) { normal = inNormal.normalized; distance = -Vector3.Dot(normal, inPoint); }
 		public Plane(Vector3 inNormal, float d) { normal = inNormal.normalized; distance = d; }
 
-		public float GetDistanceToPoint(Vector3 p) => Vector3.Dot(normal, p) + distance;
-
 		/// True when the ray meets the plane in front of its origin; enter is the distance along the ray
 		/// (negative when the plane is behind, 0 when the ray is parallel).
 		public bool Raycast(Ray ray, out float enter)
@@ -52,7 +50,6 @@ namespace UnityEngine
 		public Bounds(Vector3 center, Vector3 size) { _Center = center; _Extents = size * 0.5f; }
 
 		public Vector3 center { get { return _Center; } set { _Center = value; } }
-		public Vector3 extents { get { return _Extents; } set { _Extents = value; } }
 		public Vector3 size { get { return _Extents * 2f; } set { _Extents = value * 0.5f; } }
 		public Vector3 min { get { return _Center - _Extents; } set { SetMinMax(value, max); } }
 		public Vector3 max { get { return _Center + _Extents; } set { SetMinMax(min, value); } }

@@ -9,7 +9,7 @@ namespace UnityEngine
 	{
 		/// <summary>Runs the routine at once up to its first yield; the frame loop resumes it.</summary>
 		public Coroutine StartCoroutine(IEnumerator routine) { return Scheduler.Start(this, routine, null); }
-		/// <summary>Starts the method of that name (any visibility) as a coroutine; StopCoroutine(name) can stop it.</summary>
+		/// <summary>Starts the method of that name (any visibility) as a coroutine.</summary>
 		public Coroutine StartCoroutine(string methodName)
 		{
 			MethodInfo m = Lifecycle.FindMethod(GetType(), methodName);
@@ -20,9 +20,6 @@ namespace UnityEngine
 			}
 			return Scheduler.Start(this, Lifecycle.Call(this, m, null) as IEnumerator, methodName);
 		}
-		public void StopCoroutine(string methodName) { Scheduler.Stop(this, methodName, null); }
-		public void StopCoroutine(IEnumerator routine) { Scheduler.Stop(this, null, routine); }
-		public void StopAllCoroutines() { Scheduler.Stop(this, null, null); }
 
 		/// <summary>Calls the method (no arguments, any visibility) after <paramref name="time"/> seconds of scaled time.</summary>
 		public void Invoke(string methodName, float time) { Scheduler.Invoke(this, methodName, time, -1f); }

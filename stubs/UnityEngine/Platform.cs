@@ -16,9 +16,8 @@ namespace UnityEngine
 
 	public static class QualitySettings
 	{
-		static int _Level;
-		public static int GetQualityLevel() => _Level;
-		public static void SetQualityLevel(int index) { _Level = index; }
+		/// Nothing is rendered, so the level changes nothing.
+		public static void SetQualityLevel(int index) { }
 	}
 
 	public static class StackTraceUtility
@@ -41,10 +40,5 @@ namespace UnityEngine
 
 		/// The layer's number, or -1 for a name that is not a layer.
 		public static int NameToLayer(string layerName) => layerName != null && _Layers.TryGetValue(layerName, out int l) ? l : -1;
-		public static string LayerToName(int layer)
-		{
-			foreach (var kv in _Layers) if (kv.Value == layer) return kv.Key;
-			return string.Empty;
-		}
 	}
 }

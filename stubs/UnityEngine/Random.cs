@@ -4,11 +4,9 @@ namespace UnityEngine
 	public static class Random
 	{
 		static System.Random _Source = new System.Random();
-		static int _Seed;
 
-		/// Setting the seed restarts the sequence, so a test can make runs repeat.
-		public static int seed { get { return _Seed; } set { InitState(value); } }
-		public static void InitState(int inSeed) { _Seed = inSeed; _Source = new System.Random(inSeed); }
+		/// Restarts the sequence, so a test can make runs repeat.
+		public static void InitState(int inSeed) { _Source = new System.Random(inSeed); }
 
 		/// In [0, 1].
 		public static float value => (float)(_Source.Next(0x1000001) / (double)0x1000000);

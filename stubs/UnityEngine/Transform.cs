@@ -43,8 +43,6 @@ namespace UnityEngine
 			if ((object)parent != null) parent._children.Add(this);
 		}
 
-		public int childCount { get { return _children.Count; } }
-		public Transform GetChild(int index) { return _children[index]; }
 		/// <summary>Enumerates the direct children (a copy, so the loop may re-parent or destroy them).</summary>
 		public IEnumerator GetEnumerator() { return _children.ToArray().GetEnumerator(); }
 
