@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Text;
 using System.Threading;
+using Ionic.Zlib;
 using SimpleJSON;
 using UnityEngine;
 

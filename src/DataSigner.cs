@@ -52,7 +52,7 @@ public class DataSigner
     /// </summary>
     public string GetHMAC1ForData(string inData)
     {
-        return ToHex(HMACSHA1.HashData(_SaveKey, Encoding.UTF8.GetBytes(inData)));
+        return Sign(new HMACSHA1(_SaveKey), inData);
     }
 
     /// <summary>
@@ -60,7 +60,7 @@ public class DataSigner
     /// </summary>
     public string GetHMAC256ForData(string inData)
     {
-        return ToHex(HMACSHA256.HashData(_SaveKey, Encoding.UTF8.GetBytes(inData)));
+        return Sign(new HMACSHA256(_SaveKey), inData);
     }
 
     /// <summary>
@@ -74,19 +74,8 @@ public class DataSigner
             return false;
         }
 
-        byte[] givenSignature;
-        try
-        {
-            givenSignature = Convert.FromHexString(inSignature);
-        }
-        catch (FormatException)
-        {
-            return false;
-        }
-
         byte[] key = (inPurpose == KeyPurpose.Time) ? _TimeKey : _ServerKey;
-        byte[] expectedSignature = HMACSHA256.HashData(key, Encoding.UTF8.GetBytes(inData));
-        return CryptographicOperations.FixedTimeEquals(givenSignature, expectedSignature);
+        return string.Equals(Sign(new HMACSHA256(key), inData), inSignature, StringComparison.OrdinalIgnoreCase);
     }
 
     /// <summary>
@@ -95,12 +84,10 @@ public class DataSigner
     /// </summary>
     public byte[] EncryptStringToBytes(string inPlainText, byte[] inKey)
     {
-        byte[] aesKey, iv;
-        DeriveKeyAndIV(inKey, out aesKey, out iv);
-        using (Aes aes = Aes.Create())
+        byte[] plainBytes = Encoding.UTF8.GetBytes(inPlainText);
+        using (ICryptoTransform encryptor = CreateAes(inKey).CreateEncryptor())
         {
-            aes.Key = aesKey;
-            return aes.EncryptCbc(Encoding.UTF8.GetBytes(inPlainText), iv, PaddingMode.PKCS7);
+            return encryptor.TransformFinalBlock(plainBytes, 0, plainBytes.Length);
         }
     }
 
@@ -110,14 +97,11 @@ public class DataSigner
     /// </summary>
     public string DecryptBytesToString(byte[] inCipherText, byte[] inKey)
     {
-        byte[] aesKey, iv;
-        DeriveKeyAndIV(inKey, out aesKey, out iv);
         try
         {
-            using (Aes aes = Aes.Create())
+            using (ICryptoTransform decryptor = CreateAes(inKey).CreateDecryptor())
             {
-                aes.Key = aesKey;
-                return Encoding.UTF8.GetString(aes.DecryptCbc(inCipherText, iv, PaddingMode.PKCS7));
+                return Encoding.UTF8.GetString(decryptor.TransformFinalBlock(inCipherText, 0, inCipherText.Length));
             }
         }
         catch (CryptographicException e)
@@ -128,18 +112,32 @@ public class DataSigner
     }
 
     /// <summary>
-    /// The AES key is the SHA-256 of inKey, and the IV the first 16 bytes of the SHA-256 of that key,
-    /// so a key of any length gives the same pair every time.
+    /// AES in CBC mode with PKCS7 padding. The AES key is the SHA-256 of inKey, and the IV the first
+    /// 16 bytes of the SHA-256 of that key, so a key of any length gives the same pair every time.
     /// </summary>
-    private static void DeriveKeyAndIV(byte[] inKey, out byte[] outAesKey, out byte[] outIV)
+    private static Aes CreateAes(byte[] inKey)
     {
-        outAesKey = SHA256.HashData(inKey);
-        outIV = new byte[16];
-        Array.Copy(SHA256.HashData(outAesKey), outIV, outIV.Length);
+        Aes aes = Aes.Create();
+        aes.Mode = CipherMode.CBC;
+        aes.Padding = PaddingMode.PKCS7;
+        using (SHA256 sha = SHA256.Create())
+        {
+            aes.Key = sha.ComputeHash(inKey);
+            byte[] iv = new byte[16];
+            Array.Copy(sha.ComputeHash(aes.Key), iv, iv.Length);
+            aes.IV = iv;
+        }
+        return aes;
     }
 
-    private static string ToHex(byte[] inBytes)
+    /// <summary>
+    /// The lowercase hex HMAC of the UTF-8 bytes of inData.
+    /// </summary>
+    private static string Sign(HMAC inHmac, string inData)
     {
-        return Convert.ToHexString(inBytes).ToLowerInvariant();
+        using (inHmac)
+        {
+            return BitConverter.ToString(inHmac.ComputeHash(Encoding.UTF8.GetBytes(inData))).Replace("-", string.Empty).ToLowerInvariant();
+        }
     }
 }

@@ -375,7 +375,7 @@ public class MissionEventHandler
                     if( missionOb.Type == Mission.Objective.ObjectiveType.Distance && missionOb.MiniGameType == MiniGameType.MaxWalk )
                     {
                         // OneHeart objectives only gain distance while inHealth is exactly 2.
-                        // Other MaxAxe distance objectives gain on every update.
+                        // Other MaxWalk distance objectives gain on every update.
                         if( missionOb.Target == "OneHeart" )
                         {
                             if( inHealth == 2 )

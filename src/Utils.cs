@@ -265,7 +265,7 @@ public static class Utils
 
     public static bool IsEligibleForDailyLoginBonus( )
     {
-        // Only players whose HDSpecial status is PURCHASED or higher are checked against the login
+        // Only players whose HDSpecial status is Owned or higher are checked against the login
         // tracker. Everyone else is never eligible.
         if ( PersistentPlayerData.Instance.GetItemStatus( "HDSpecial" ) >= ItemStatus.Owned ) {
             int secondsTilNextEligibilityTime;
