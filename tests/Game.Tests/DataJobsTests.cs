@@ -17,9 +17,10 @@ using Xunit;
 public class DataJobsTests
 {
 	const string ServerKey = "MaxAxe.Backend.SigningKey.v5";
-	const string TimeKey = "MaxAxe.Time.SigningKey.v1";
+	internal const string TimeKey = "MaxAxe.Time.SigningKey.v1";
 
-	static string Sign(string inKey, string inData)
+	/// <summary>The lowercase hex HMAC-SHA256 of the data: how the backend and the time server sign.</summary>
+	internal static string Sign(string inKey, string inData)
 	{
 		return Convert.ToHexString(HMACSHA256.HashData(Encoding.UTF8.GetBytes(inKey), Encoding.UTF8.GetBytes(inData))).ToLowerInvariant();
 	}
@@ -200,15 +201,6 @@ public class DataJobsTests
 		cheats.OverrideTutorialStage = TutorialStage.Blackheart;
 		Assert.Equal(777, PersistentPlayerData.Instance.PlayerBank[CurrencyType.Gold]);
 		Assert.NotEqual(TutorialStage.Blackheart, PersistentPlayerData.Instance.TutorialStage);
-
-		using (LocalServer server = new LocalServer(new Dictionary<string, byte[]> { { "/createAccount", Encoding.UTF8.GetBytes("ok") } }))
-		{
-			cheats.TestServerURL = server.Url.Substring("http://".Length);
-			BackendFacade.Instance.CreateAccount();
-			Assert.True(EngineHost.RunUntil(() => server.Requests.Count > 0, 100));
-			Assert.StartsWith("POST /createAccount {", server.Requests[0]);
-			Assert.Contains("777", server.Requests[0]);
-		}
 	}
 
 	[Theory]

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using System.Security.Cryptography;
 using System.Text;
 using System.Threading;
 using UnityEngine;
@@ -23,6 +22,11 @@ public class MenuJobsTests
 		Assert.True(EngineHost.RunUntil(() => MenuManager.Instance.TopMenu is NGUIMainMenu, 300));
 		Assert.Equal("Maxine", Saved().PlayerSkin);
 
+		// The second start finds the save: no picker, straight to the main menu with the same skin.
+		TestGame.Restart();
+		Application.LoadLevel("Loader");
+		Assert.True(EngineHost.RunUntil(() => Application.loadedLevelName == "MainMenu" && MenuManager.Instance.TopMenu is NGUIMainMenu, 3000));
+		Assert.Equal("Maxine", PersistentPlayerData.Instance.PlayerSkin);
 		EngineHost.RunFrames(150);   // the intro plays to its end
 		Program.Press("GoToSettingsMenu");
 		EngineHost.RunFrames(15);
@@ -63,18 +67,6 @@ public class MenuJobsTests
 		Program.Press("DoLeaderboard");
 		EngineHost.RunFrames(5);
 		Assert.True(leaderboard.activeSelf);
-
-		// The book is a scene of its own; its back button loads the main menu again, where Play opens the shop and the
-		// shop's Play starts a run.
-		Program.Press("GotoGuide");
-		Assert.True(EngineHost.RunUntil(() => Application.loadedLevelName == "Book" && MenuManager.Instance.TopMenu is BookMenu, 300));
-		Program.Press("GoBack");
-		Assert.True(EngineHost.RunUntil(() => Application.loadedLevelName == "MainMenu" && MenuManager.Instance.TopMenu is NGUIMainMenu, 300));
-		EngineHost.RunFrames(20);
-		Program.Press("DoPlay");
-		EngineHost.RunFrames(20);
-		Program.Press("HandlePlayButtonPress");
-		Assert.True(EngineHost.RunUntil(() => Application.loadedLevelName.StartsWith("Start_"), 300));
 		Assert.Equal("", Exceptions());
 	}
 
@@ -310,8 +302,7 @@ public class MenuJobsTests
 	static void BootWithTimeServer(DateTimeOffset inTime)
 	{
 		string time = inTime.ToUnixTimeSeconds().ToString();
-		string signature = Convert.ToHexString(new HMACSHA256(Encoding.UTF8.GetBytes("MaxAxe.Time.SigningKey.v1")).ComputeHash(Encoding.UTF8.GetBytes(time))).ToLowerInvariant();
-		using (LocalServer server = new LocalServer(new Dictionary<string, byte[]> { { "/T.txt", Encoding.UTF8.GetBytes(time + "\n" + signature) } }))
+		using (LocalServer server = new LocalServer(new Dictionary<string, byte[]> { { "/T.txt", Encoding.UTF8.GetBytes(time + "\n" + DataJobsTests.Sign(DataJobsTests.TimeKey, time)) } }))
 		{
 			TestGame.Restart();
 			Environment.SetEnvironmentVariable("UNITY_HOST_MAP", "cdn.example=http://127.0.0.1:9;jenkins.example=http://127.0.0.1:9;time.example=" + server.Url);

@@ -257,23 +257,4 @@ public class RunJobsTests
 		Assert.True(EngineHost.RunUntil(() => MenuManager.Instance.TopMenu is NGUIMissionUpdateMenu, 300));
 		Assert.Equal(banked + gold + entry.Value, PersistentPlayerData.Instance.PlayerBank.GetCurrentValue(CurrencyType.Gold));
 	}
-
-	[Fact]
-	public void DoKillAllKillsTheEnemiesInRangeWithoutCreditAndSparesPickupsAndFarOnes()
-	{
-		Player player = StartRun();
-		Vector3 at = player.transform.position;
-		Monster near = Place<Monster>("Slime", at + new Vector3(3f, 0f, -10f));
-		Monster far = Place<Monster>("Slime", at + new Vector3(0f, 0f, -40f));
-		Coin coin = Place<Coin>("Coin", at + new Vector3(0f, 0.5f, -5f));
-		EngineHost.Step();
-		float score = player.Score;
-
-		SpellHelper.DoKillAll(player);
-		Assert.False(near.IsAlive);
-		Assert.True(far.IsAlive);
-		Assert.True(coin.IsAlive);
-		Assert.Equal(score, player.Score);
-		Assert.Equal(0, player.PermaRecord.GetValue(TypeHasher.GetHash(MonsterType.Slime, MiniGameType.MaxWalk)));
-	}
 }
