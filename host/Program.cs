@@ -46,7 +46,7 @@ public static class Program
 			if (top != null && top.IsTransitioning) continue;
 			if (lines.TryPeek(out command))
 			{
-				if (Do(command) || ++waited > 3000)
+				if (Done(command) || ++waited > 3000)
 				{
 					if (waited > 3000) Console.WriteLine("[host] nothing active answers " + command);
 					lines.TryDequeue(out command);
@@ -81,6 +81,13 @@ public static class Program
 	{
 		try { EngineHost.Step(); }
 		catch (Exception e) { Debug.LogException(e); }
+	}
+
+	/// <summary>One line of input, as Do; a line that cannot be read (a bad number or key) is logged and dropped.</summary>
+	static bool Done(string inLine)
+	{
+		try { return Do(inLine); }
+		catch (Exception e) { Debug.LogException(e); return true; }
 	}
 
 	/// <summary>
