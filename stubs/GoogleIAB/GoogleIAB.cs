@@ -41,7 +41,6 @@ public static class GoogleIABManager
 
 	internal static void RaiseBillingSupported() { if (billingSupportedEvent != null) billingSupportedEvent(); }
 
-	// A new process starts with no handlers; the game's IAPManagerGoogle attaches them again when it is built.
 	internal static void RaiseInventory(List<GooglePurchase> inPurchases, List<GoogleSkuInfo> inSkus)
 	{
 		if (queryInventorySucceededEvent != null) queryInventorySucceededEvent(inPurchases, inSkus);

@@ -51,7 +51,6 @@ public static class GPGManager
 	public static event Action<string, string> SaveSavedGameSucceededEvent;
 	public static event Action<string> SaveSavedGameFailedEvent;
 
-	// A new process starts with no handlers; the game's NSEGPGSManager attaches them again when it is built.
 	internal static void Authenticated(bool inOk, string inPlayerIdOrError)
 	{
 		Action<string> handler = inOk ? authenticationSucceededEvent : authenticationFailedEvent;

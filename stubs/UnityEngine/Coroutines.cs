@@ -31,7 +31,6 @@ namespace UnityEngine
 	{
 		internal MonoBehaviour _owner;
 		internal IEnumerator _routine;
-		internal string _method;
 		internal object _wait;          // what it waits for (null: the next frame)
 		internal float _until;          // for WaitForSeconds
 		internal int _frame, _endPass;  // frame and end-of-frame pass of its last yield
@@ -51,10 +50,10 @@ namespace UnityEngine
 
 		internal static void Clear() { _running.Clear(); _timers.Clear(); }
 
-		internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine, string method)
+		internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine)
 		{
 			if (routine == null) return null;
-			Coroutine co = new Coroutine { _owner = owner, _routine = routine, _method = method };
+			Coroutine co = new Coroutine { _owner = owner, _routine = routine };
 			_running.Add(co);
 			Resume(co);
 			return co;
@@ -79,7 +78,7 @@ namespace UnityEngine
 			}
 			co._frame = Time.frameCount;
 			co._endPass = _endPass;
-			if (current is IEnumerator nested) current = Start(co._owner, nested, null);
+			if (current is IEnumerator nested) current = Start(co._owner, nested);
 			co._wait = current;
 			if (current is Coroutine child)
 			{
@@ -129,11 +128,11 @@ namespace UnityEngine
 				if (!co._done && co._wait is WaitForEndOfFrame && co._endPass < _endPass) Resume(co);
 		}
 
-		/// <summary>Stops the owner's coroutines: those started by that method name, that routine, or all.</summary>
-		internal static void Stop(MonoBehaviour owner, string method, IEnumerator routine)
+		/// <summary>Stops all of the owner's coroutines.</summary>
+		internal static void Stop(MonoBehaviour owner)
 		{
 			foreach (Coroutine co in _running.ToArray())
-				if (co._owner == (object)owner && (method == null || co._method == method) && (routine == null || co._routine == routine))
+				if (co._owner == (object)owner)
 					End(co, false);
 		}
 

@@ -47,7 +47,7 @@ namespace UnityEngine
 			foreach (MonoBehaviour mb in Running())
 			{
 				Camera camera = mb.GetComponent<Camera>();
-				if (camera != null && camera.enabled && Lifecycle.Message(mb, "OnPostRender") is IEnumerator routine) Scheduler.Start(mb, routine, "OnPostRender");
+				if (camera != null && camera.enabled && Lifecycle.Message(mb, "OnPostRender") is IEnumerator routine) Scheduler.Start(mb, routine);
 			}
 			GUI.RunFrame(Running());
 			Scheduler.ResumeEndOfFrame();
@@ -104,7 +104,7 @@ namespace UnityEngine
 		static void Start(MonoBehaviour mb)
 		{
 			mb._started = true;
-			if (Lifecycle.Message(mb, "Start") is IEnumerator routine) Scheduler.Start(mb, routine, "Start");
+			if (Lifecycle.Message(mb, "Start") is IEnumerator routine) Scheduler.Start(mb, routine);
 		}
 
 		/// <summary>Queues a level load for the start of the next frame; an unknown name is logged and ignored (null).</summary>

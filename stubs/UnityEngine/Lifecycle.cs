@@ -86,7 +86,7 @@ namespace UnityEngine
 			{
 				c._onEnabled = false;
 				Message(c, "OnDisable");
-				if (!active && c is MonoBehaviour mb) Scheduler.Stop(mb, null, null);
+				if (!active && c is MonoBehaviour mb) Scheduler.Stop(mb);
 			}
 		}
 

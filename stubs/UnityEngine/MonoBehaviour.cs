@@ -8,7 +8,7 @@ namespace UnityEngine
 	public class MonoBehaviour : Behaviour
 	{
 		/// <summary>Runs the routine at once up to its first yield; the frame loop resumes it.</summary>
-		public Coroutine StartCoroutine(IEnumerator routine) { return Scheduler.Start(this, routine, null); }
+		public Coroutine StartCoroutine(IEnumerator routine) { return Scheduler.Start(this, routine); }
 		/// <summary>Starts the method of that name (any visibility) as a coroutine.</summary>
 		public Coroutine StartCoroutine(string methodName)
 		{
@@ -18,7 +18,7 @@ namespace UnityEngine
 				Debug.LogError("Coroutine '" + methodName + "' couldn't be started!");
 				return null;
 			}
-			return Scheduler.Start(this, Lifecycle.Call(this, m, null) as IEnumerator, methodName);
+			return Scheduler.Start(this, Lifecycle.Call(this, m, null) as IEnumerator);
 		}
 
 		/// <summary>Calls the method (no arguments, any visibility) after <paramref name="time"/> seconds of scaled time.</summary>
