@@ -10,8 +10,8 @@ using UnityEngine;
 /// The start: plays the engine's part and no more. It fills the scene table (what the scene files
 /// would hold), points the code's host names at this machine, loads "Loader" and runs the frame
 /// loop. Each line on standard input is a player's press, touch, key or tilt (see Do), taken once
-/// the top menu has finished its transition. At the end of the input it runs the frames it was
-/// asked for and exits.
+/// the top menu has finished its transition and a loading scene's first menu is up. At the end of
+/// the input it runs the frames it was asked for and exits.
 /// Usage: dotnet run --project host [frames after input, default 300]
 /// </summary>
 public static class Program
@@ -38,17 +38,24 @@ public static class Program
 
 		Application.LoadLevel("Loader");
 		int waited = 0;
+		string menuScene = null;
 		while (!inputEnded || !lines.IsEmpty)
 		{
 			Step();
 			string command;
 			BaseMenu top = MenuManager.Instance.TopMenu;
 			if (top != null && top.IsTransitioning) continue;
+			if (top != null) menuScene = Application.loadedLevelName;
 			if (lines.TryPeek(out command))
 			{
-				if (Done(command) || ++waited > 3000)
+				// A scene that is loading has no menu up yet (the boot scene Loader until it loads the next, a new
+				// scene until its first menu is up): the line waits for it, within the bound of a line that nothing
+				// answers, so that a scene without a menu still takes its lines.
+				if (top == null && (Application.loadedLevelName == "Loader" || menuScene != Application.loadedLevelName) && ++waited <= 3000) continue;
+				bool done = Done(command);
+				if (done || ++waited > 3000)
 				{
-					if (waited > 3000) Console.WriteLine("[host] nothing active answers " + command);
+					if (!done) Console.WriteLine("[host] nothing active answers " + command);
 					lines.TryDequeue(out command);
 					waited = 0;
 				}
