@@ -58,6 +58,7 @@ public class AnimationEventBroadcaster : MonoBehaviour
             if (currentTime < _LastFrameTime)
             {
                 _LoopCountToCheck = 0;
+                _NextFrameEventIndexToCheck = 0;
             }
 
             AnimationEventCollection.AnimatorEventStruct[] events = _AnimationEventCollection.GetEventsforState(currentStateNameHash);
