@@ -58,6 +58,7 @@ public class AxePath : MonoBehaviour
   public Quaternion ThrowRotation { get; private set; }
   
   private bool _IsMeshDataDirty;
+  private bool _IsOtherMeshDirty;
 
   /// <summary>
   /// Assigns the current mesh to the filter and then flips the index, so later writes in the same
@@ -194,10 +195,11 @@ public class AxePath : MonoBehaviour
   /// Uploads only when something changed, and to the mesh that SwapMeshes did not just assign.
   /// </summary>
   private void CopyDataToMesh() {
-    if (_IsMeshDataDirty) {
+    if (_IsMeshDataDirty || _IsOtherMeshDirty) {
       _Mesh.vertices  = _Vertices;
       _Mesh.uv        = _UVs;
       _Mesh.triangles = _Triangles;
+      _IsOtherMeshDirty = _IsMeshDataDirty;
       _IsMeshDataDirty = false;
     }
   }
@@ -319,9 +321,10 @@ public class AxePath : MonoBehaviour
     for (int i = 0, count = _Vertices.Length; i < count; i++) {
       _Vertices[i] += inOffset;
     }
-    // Writes only to the current mesh; the other one picks up the moved vertices at its next dirty
-    // upload.
+    // Writes to the current mesh now and marks the data dirty so both meshes pick up the moved
+    // vertices.
     _Mesh.vertices = _Vertices;
+    _IsMeshDataDirty = true;
   }
 
   /// <summary>
