@@ -15,10 +15,14 @@ public class BackendIndexFile {
 
   /// <summary>
   /// The first line is the signature over the trimmed rest of the text; nothing is parsed until it
-  /// checks out. Text with no newline makes Substring throw.
+  /// checks out. Text with no newline is rejected.
   /// </summary>
   public static bool TryParse (string inText, out BackendIndexFile outBackendIndexFile) {
     int firstLineEnd = inText.IndexOf('\n');
+    if (firstLineEnd < 0) {
+      outBackendIndexFile = null;
+      return false;
+    }
     string signature = inText.Substring(0, firstLineEnd).Trim();
     string restOfText = inText.Substring(firstLineEnd + 1).Trim();
     if (!DataSigner.Instance.IsSignatureValid(restOfText, signature, DataSigner.KeyPurpose.Server)) {
