@@ -38,7 +38,7 @@ public class Bush : PlayerOrAxeTarget
 		
 		// Spawn the reward object
 		Vector3 pos = transform.position;
-		if(((Object)inRewardPrefab).GetType() !=  typeof(Monster))
+		if(inRewardPrefab.GetComponent<Monster>() == null)
 		{
 			pos = new Vector3(pos.x, 1.0f, pos.z);
 		}
