@@ -271,6 +271,12 @@ public class CachedBackendDataManager
 							// Both are trimmed before checking, so the signature covers the
 							// trimmed data.
 							int firstEndLineIndex = fileText.IndexOf('\n');
+							if (firstEndLineIndex < 0)
+							{
+								Debug.LogError("No signature line in '" + url + "' so aborting...");
+								BackendUpdateStatus = BackendUpdateStatus.Aborted;
+								break;
+							}
 							string signature = fileText.Substring(0, firstEndLineIndex).Trim();
 							string data = fileText.Substring(firstEndLineIndex+1).Trim();
 							
