@@ -34,7 +34,7 @@ internal class DataChoiceDialog : BaseMenu
         Action<PersistentPlayerData, int> inOnChoice)
     {
         this._LocalElement = this._LocalElementReplacer.ReplaceAndNuke().GetComponent<DataChoiceElement>();
-        this._LocalElement.Init(PersistentPlayerData.Instance, inPPD => { this.HandleButtonClicked(inPPD, 0); });
+        this._LocalElement.Init(inLocalData, inPPD => { this.HandleButtonClicked(inPPD, 0); });
 
         this._OnlineElement = this._OnlineElementReplacer.ReplaceAndNuke().GetComponent<DataChoiceElement>();
         this._OnlineElement.Init(inCloudData, inPPD => { this.HandleButtonClicked(inPPD, 1); });
