@@ -212,7 +212,7 @@ class DefaultSocialServicesProvider : ILeaderboardProvider, ISocialServicesProvi
 				{
 					string avatar = "avatar_01";
 					entry.TryGetValue("Avatar", out avatar);
-					_IdToAvatarName[name] = avatar;
+					_IdToAvatarName[name] = avatar ?? "avatar_01.png";
 				}
 
 				lbb.Entries.Add(new LeaderboardEntry(this, name, name, score, score.ToString("n0"), lbb.Entries.Count + 1));
