@@ -108,6 +108,10 @@ public class GameplayVideoManager
 		{
 			if (RecordingStatus == VideoRecordingStatus.Paused || RecordingStatus == VideoRecordingStatus.Recording)
 			{
+				if (RecordingStatus == VideoRecordingStatus.Paused)
+				{
+					_TotalPausedTime += (DateTime.Now - _PauseStartTime).TotalSeconds;
+				}
 				RecordingStatus = VideoRecordingStatus.Finished;
 
 				_CurrentProvider.EndRecording();
