@@ -31,6 +31,7 @@ public class HUDChoiceButton : MonoBehaviour
 	/// </summary>
 	public void Show( HUDChoiceController.ChoiceData inChoiceData, bool inIsImmediate )
 	{
+		CancelInvoke("Hide");
 		_Texture.mainTexture = inChoiceData.Texture;
 		
 		gameObject.SetActive(true);						
