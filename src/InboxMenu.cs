@@ -263,7 +263,10 @@ public class InboxMenu : BaseMenu
 
 	private void RefreshMessages()
 	{
-		SocialMessageManager.Instance.RefreshMessages(RepopulateInboxMessageElements);
+		SocialMessageManager.Instance.RefreshMessages(delegate
+		{
+			CurrentTab = CurrentTab;
+		});
 	}
 
 	public void DoTapRequestRez()

@@ -14,14 +14,20 @@ public class SocialJobsTests
 		TestGame.Fresh();
 		TestGame.BootToMainMenu();
 		FB.TestSignIn("me-1", "token");
-		FB.TestQueueResult("{\"data\":[{\"id\":\"req-1\",\"from\":{\"id\":\"friend-1\",\"name\":\"Sven\"},\"data\":\"SendRez\"}," +
-			"{\"id\":\"req-2\",\"from\":{\"id\":\"friend-2\",\"name\":\"Helga\"},\"data\":\"RequestRez\"}]}");
+		string requests = "{\"data\":[{\"id\":\"req-1\",\"from\":{\"id\":\"friend-1\",\"name\":\"Sven\"},\"data\":\"SendRez\"}," +
+			"{\"id\":\"req-2\",\"from\":{\"id\":\"friend-2\",\"name\":\"Helga\"},\"data\":\"RequestRez\"}]}";
+		FB.TestQueueResult(requests);
 		SocialMessageManager.Instance.RefreshMessages(null);
 		int rez = PersistentPlayerData.Instance.PlayerBank[CurrencyType.Rez];
 
 		Program.Press("DoInboxButton");
 		EngineHost.RunFrames(30);
 		InboxMenu inbox = Assert.IsType<InboxMenu>(MenuManager.Instance.TopMenu);
+		Assert.Equal(2, inbox.GetComponentsInChildren<InboxMessageElement>().Length);
+		// Refreshing in the menu lists the messages again in place of the rows shown.
+		FB.TestQueueResult(requests);
+		Program.Press("RefreshMessages");
+		EngineHost.RunFrames(30);
 		Assert.Equal(2, inbox.GetComponentsInChildren<InboxMessageElement>().Length);
 		Program.Press("DoAccept");
 
