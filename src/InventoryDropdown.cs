@@ -292,7 +292,7 @@ public class InventoryDropdown : MonoBehaviour
 				}
 			}
 			else if( _MouseSpeedPerSecond > 50f || ( _MouseSpeedPerSecond >= -50 
-				&& transform.localPosition.x - _OpenPositionForPanel >= _ClosePositionForPanel - transform.position.x ) ) //arbitrary comparison
+				&& transform.localPosition.x - _OpenPositionForPanel >= _ClosePositionForPanel - transform.localPosition.x ) ) //arbitrary comparison
 			{
 				UIAudioManager.Instance.PlayUIAudio( _CloseClip );
 				_IsClosing = true;
