@@ -418,9 +418,9 @@ public static class ItemUtils
 			ItemData itemData = ItemManager.Instance.GetItemByID(itemId);
 			int itemLevel = inPlayerData.GetItemLevel(itemData);
 
-			// Adds the cost of levels 0 up to one below the current level; this is the range
+			// Adds the cost of levels 0 (the purchase) up to the current level; this is the range
 			// GetCostForLevel is called with here.
-			for (int levelNum = 0; levelNum < itemLevel; ++levelNum)
+			for (int levelNum = 0; levelNum <= itemLevel; ++levelNum)
 			{
 				CurrencyCollection itemCost = itemData.GetCostForLevel(levelNum);
 

@@ -198,6 +198,15 @@ public class SocialJobsTests
 		Assert.False(cloudWins(cloud => cloud.PlayerBank.ForceCurrency(CurrencyType.Gold, cloud.PlayerBank[CurrencyType.Gold] - 1)));
 		Assert.False(cloudWins(cloud => cloud.AddXP(-1)));
 		Assert.True(cloudWins(cloud => cloud.IncrementLevel()));   // XP counts only on the same level
+		ItemData glove = ItemManager.Instance.GetItemByID("SpikedGlove");
+		Assert.True(cloudWins(cloud =>
+		{
+			// Gold spent on an item stays in the wealth.
+			cloud.PlayerBank.AddCurrency(CurrencyType.Gold, 500);
+			cloud.UnlockItem("SpikedGlove");
+			cloud.BuyItem(glove, CurrencyOption.Soft);
+			cloud.PlayerBank.ForceCurrency(CurrencyType.Gold, cloud.PlayerBank[CurrencyType.Gold] - 1);
+		}));
 		local.AccountData.RecordTransaction(new AccountData.Transaction("GPA.2", "token", "receipt"));
 		Assert.False(cloudWins(cloud => cloud.IncrementLevel()));
 	}
