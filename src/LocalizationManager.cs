@@ -131,7 +131,7 @@ public class LocalizationManager : ScriptableObject {
       
       string value = components[1];
       // Drops the first character after '=', expected to be the space in key = "value".
-      value = value.Remove(0,1);
+      if ( value.Length > 0 ) { value = value.Remove(0,1); }
       value = value.Replace("\"", string.Empty);
       // Turns the two-character sequence backslash-n into a real newline.
       value = value.Replace("\\n", "\n");
@@ -163,8 +163,9 @@ public class LocalizationManager : ScriptableObject {
       using (AndroidJavaClass jc = new AndroidJavaClass("java.util.Locale"))
       {
         using (AndroidJavaObject jo = jc.CallStatic<AndroidJavaObject>("getDefault"))
+        using (AndroidJavaObject englishLocale = jc.GetStatic<AndroidJavaObject>("ENGLISH"))
         {
-          string lang = jo.Call<string>("getDisplayLanguage");
+          string lang = jo.Call<string>("getDisplayLanguage", englishLocale);
           Debug.Log( "Fancy call says language is " + lang );
           
           if ( Enum.IsDefined( typeof( SystemLanguage ), lang ) )

@@ -16,18 +16,27 @@ namespace UnityEngine
 		public static readonly List<string> CallLog = new List<string>();
 
 		readonly string _ClassName;
+		/// <summary>How the call log names this object as an argument: a static field's object as "class.FIELD".</summary>
+		string _Name;
 
 		public AndroidJavaObject(string className, params object[] args) : this(className)
 		{
 			CallLog.Add("new " + className + "(" + Join(args) + ")");
 		}
 
-		private protected AndroidJavaObject(string className) { _ClassName = className; }
+		private protected AndroidJavaObject(string className) { _ClassName = _Name = className; }
 
 		public void Call(string methodName, params object[] args) { Invoke(methodName, args, typeof(void)); }
 		public ReturnType Call<ReturnType>(string methodName, params object[] args) => (ReturnType)Invoke(methodName, args, typeof(ReturnType));
 		public void CallStatic(string methodName, params object[] args) { Invoke(methodName, args, typeof(void)); }
 		public ReturnType CallStatic<ReturnType>(string methodName, params object[] args) => (ReturnType)Invoke(methodName, args, typeof(ReturnType));
+
+		public FieldType GetStatic<FieldType>(string fieldName)
+		{
+			CallLog.Add(_ClassName + "." + fieldName);
+			if (typeof(FieldType) != typeof(AndroidJavaObject)) return default(FieldType);
+			return (FieldType)(object)new AndroidJavaObject(_ClassName) { _Name = _ClassName + "." + fieldName };
+		}
 
 		public void Dispose() { }
 
@@ -47,8 +56,9 @@ namespace UnityEngine
 				{
 					case "getLanguage": return language;
 					case "getCountry": return country;
-					// Java names the language in the default locale's own language, e.g. "English", "Deutsch".
-					case "getDisplayLanguage": return invariant ? "English" : neutral.NativeName;
+					// Java names the language in the default locale's own language, e.g. "English", "Deutsch",
+					// or in the language of a locale it is given (the game gives only Locale.ENGLISH).
+					case "getDisplayLanguage": return invariant ? "English" : args.Length > 0 ? neutral.EnglishName : neutral.NativeName;
 					case "toString": return language + (country.Length > 0 ? "_" + country : "");
 				}
 			}
@@ -60,7 +70,8 @@ namespace UnityEngine
 		{
 			if (args == null) return "";
 			string[] texts = new string[args.Length];
-			for (int i = 0; i < args.Length; i++) texts[i] = Convert.ToString(args[i], CultureInfo.InvariantCulture);
+			for (int i = 0; i < args.Length; i++)
+				texts[i] = args[i] is AndroidJavaObject o ? o._Name : Convert.ToString(args[i], CultureInfo.InvariantCulture);
 			return string.Join(", ", texts);
 		}
 	}

@@ -146,7 +146,7 @@ public class DataJobsTests
 		{
 			AndroidJavaObject.CallLog.Clear();
 			Assert.Equal(SystemLanguage.English, LocalizationManager.Instance.CurrentLanguage);
-			Assert.Contains("java.util.Locale.getDisplayLanguage()", AndroidJavaObject.CallLog);
+			Assert.Contains("java.util.Locale.getDisplayLanguage(java.util.Locale.ENGLISH)", AndroidJavaObject.CallLog);
 			Assert.Equal("A slug in armor.", LM.Localize("MetalSlug"));
 			Assert.Null(LM.Localize("NoSuchKey"));
 
