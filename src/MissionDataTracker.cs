@@ -142,7 +142,11 @@ public class MissionDataTracker
 			string missionId = activeMissionIdNode.Value;
 			if (missionId != null && missionId != string.Empty)
 			{
-				ActivateMissionHelper(MissionManager.Instance.GetMissionByID(missionId));
+				Mission mission = MissionManager.Instance.GetMissionByID(missionId);
+				if (mission != null)
+				{
+					ActivateMissionHelper(mission);
+				}
 			}
 		}
 	}

@@ -134,6 +134,14 @@ public class DataJobsTests
 		File.WriteAllText(oldFile, DataSigner.Instance.GetHMAC1ForData(json) + "\n" + json.Replace("Maxine", "Maximus"));
 		TestGame.Restart();
 		Assert.True(string.IsNullOrEmpty(PersistentPlayerData.Instance.PlayerSkin));
+
+		// An active mission that the game no longer has is passed over, and the rest of the save loads.
+		PersistentPlayerData.Instance.PlayerBank.AddCurrency(CurrencyType.Gold, 777);
+		int gold = PersistentPlayerData.Instance.PlayerBank[CurrencyType.Gold];
+		json = PersistentPlayerData.Instance.GetAsJSON().ToString().Insert(1, "\"Progress\":{\"ActiveMissions\":[\"GoneMission\"]},");
+		File.WriteAllText(oldFile, DataSigner.Instance.GetHMAC1ForData(json) + "\n" + json);
+		TestGame.Restart();
+		Assert.Equal(gold, PersistentPlayerData.Instance.PlayerBank[CurrencyType.Gold]);
 	}
 
 	[Fact]
