@@ -176,10 +176,12 @@ public class MovesFromRootMotion : RootMotionListener, IDamageListener
         var targetPosition = _CurrentWaypoint;
         var myPosition = transform.position;
         var targetDelta = targetPosition - myPosition;
+        targetDelta.y = 0.0f;
 
         AimTowards(targetPosition, targetDelta);
 
-        if(transform.position == targetPosition)
+        var arriveRadius = _ForwardSpeed * (Time.deltaTime + 1.0f / (_MaxOrientationDegreesPerSecond * Mathf.Deg2Rad));
+        if(targetDelta.sqrMagnitude <= arriveRadius * arriveRadius)
         {       
             if(_WaypointsPreMovement.Count > 0)
             {
