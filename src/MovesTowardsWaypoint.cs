@@ -42,6 +42,7 @@ public class MovesTowardsWaypoint : MonoBehaviour
         var targetPosition = _CurrentWaypoint;
         var myPosition = transform.position;
         var targetDelta = targetPosition - myPosition;
+        targetDelta.y = 0.0f;
 
         MoveTowards(targetPosition, targetDelta);
 
