@@ -287,9 +287,10 @@ public class NGUIDiceMenu : BaseMenu
                     MenuManager.Instance.SetTopMenu("NGUIGameHUD", MenuTransitionType.FadeIn, DefaultMenuTransitionTime);
                     _Player.Invoke("ResurrectFromDice", DefaultMenuTransitionTime);
                     GameClock.Instance.IsPaused = false;
-                    // Only the Dice object is destroyed here, so OnDestroy still removes its
-                    // parent prefab later.
-                    Destroy(_Dice.gameObject);
+                    // The whole prefab root, camera included, is destroyed here, as a destroyed
+                    // Dice would compare equal to null in OnDestroy.
+                    Destroy(_Dice.transform.parent.gameObject);
+                    _Dice = null;
                     yield return StartCoroutine(Utils.WaitWhenPaused(DefaultMenuTransitionTime));
                 }
                 break;
