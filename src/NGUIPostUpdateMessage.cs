@@ -17,6 +17,7 @@ public class NGUIPostUpdateMessage : MonoBehaviour
     private UISprite _BlingoNiteSprite;        // So we can hide it if they don't have any HC.
 
     private int _HardReward;
+    private bool _Closed;
 
     public void Show()
     {
@@ -84,6 +85,12 @@ public class NGUIPostUpdateMessage : MonoBehaviour
 
     public void Close()
     {
+        if (_Closed)
+        {
+            return;
+        }
+        _Closed = true;
+
         // The reward is granted and the current version saved in one step, so the message does not
         // show again for this version and the reward is not granted twice.
         PersistentPlayerData.Instance.PlayerBank.AddCurrency(CurrencyType.Hard, _HardReward);

@@ -221,6 +221,7 @@ public class ServicesJobsTests
 		EngineHost.RunFrames(30);
 		int hard = PersistentPlayerData.Instance.PlayerBank.GetCurrentValue(CurrencyType.Hard);
 		message.Close();
+		message.Close();   // a second tap while it slides out
 		EngineHost.RunFrames(30);
 		Assert.Equal(hard + 12, PersistentPlayerData.Instance.PlayerBank.GetCurrentValue(CurrencyType.Hard));
 		Assert.Equal(VersionInfo.Instance.Version, PersistentPlayerData.Instance.LastVersionPlayed);
