@@ -184,6 +184,7 @@ public class NORVEVOChinaGameServicesManager
 		// arrive.
 		m_PlayerName	= inLocalPlayer.Name;
 		m_PlayerId	= inLocalPlayer.Id;
+		_IsSignedIn	= true;
 
 		// No completion callback is set here. A callback still pending from UpdateLeaderboard
 		// fires on this response.
@@ -205,6 +206,7 @@ public class NORVEVOChinaGameServicesManager
     /// </summary>
 	void HandleSignOutSucceeded() {	
 		Debug.Log("NORVEVOChinaGameServices.HandleSignOutSucceeded");
+		_IsSignedIn = false;
 	}
 	
 	/// <summary>
@@ -424,8 +426,11 @@ public class NORVEVOChinaGameServicesManager
 	/// </param>	
 	private void StartCachingPhoto(string inPlayerId, string inPhotoURL) {
 		Debug.Log("NORVEVOChinaGameServicesManager.StartCachingPhoto for player " + inPlayerId + ": " + inPhotoURL);
-		// The Uri constructor throws unless the avatar URL is absolute.
-		Uri inPhotoURI = new Uri(inPhotoURL);
+		// Players whose avatar URL is not absolute are skipped.
+		Uri inPhotoURI;
+		if (!Uri.TryCreate(inPhotoURL, UriKind.Absolute, out inPhotoURI)) {
+			return;
+		}
 		string absolutePath = inPhotoURI.AbsolutePath;
 		string extension = Path.GetExtension(absolutePath);
 		
