@@ -300,11 +300,15 @@ public class NORVEVOGameCircleManager : IAchievementProvider, ICloudSaveProvider
 	
 	/// <summary>
 	/// The file name combines hashes of player id and URL, so a changed avatar URL gets a new file.
-	/// new Uri throws on a null or relative URL.
+	/// A null, empty or relative URL is skipped, so that player gets no cached photo.
 	/// </summary>
 	private void StartCachingPhoto(string inPlayerId, string inPhotoURL) {
 		Debug.Log("NORVEVOGameCircleManager.StartCachingPhoto for player " + inPlayerId + ": " + inPhotoURL);
-		Uri photoURI = new Uri(inPhotoURL);
+		Uri photoURI;
+		if (!Uri.TryCreate(inPhotoURL, UriKind.Absolute, out photoURI))
+		{
+			return;
+		}
         string photoAbsolutePath = photoURI.AbsolutePath;
 		string fileExtension = Path.GetExtension(photoAbsolutePath);
 		string localFileName = "P" + inPlayerId.GetHashCode() + "_" + inPhotoURL.GetHashCode() + fileExtension;
