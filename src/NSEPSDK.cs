@@ -25,8 +25,8 @@ public class NSEPSDK : BannerAdProvider, VideoAdProvider
     
     private NSEPSDK()
     {
-        // The services are assigned only when Setup succeeds, and every provider method below
-        // relies on them.
+        // The services are assigned only when Setup succeeds; without them the provider methods
+        // below report no ad and do nothing.
         if (PSDKMgr.Instance.Setup(null))
         {
             PSDKMgr.Instance.GetAppLifecycleManager();
@@ -54,12 +54,12 @@ public class NSEPSDK : BannerAdProvider, VideoAdProvider
 
     public bool IsVideoAvailable() 
     {
-        return _RewardedAds.IsAdReady();
+        return _RewardedAds != null && _RewardedAds.IsAdReady();
     }
 
     public void WatchVideo() 
     {
-        _RewardedAds.ShowAd();
+        if (_RewardedAds != null) _RewardedAds.ShowAd();
     }
     #endregion
 
@@ -69,17 +69,17 @@ public class NSEPSDK : BannerAdProvider, VideoAdProvider
     /// </summary>
     public void ShowBannerAd(BannerLocation inLocation) 
     {
-        _BannerAds.Show();   
+        if (_BannerAds != null) _BannerAds.Show();   
     }
 
     public void HideBannerAd() 
     {
-        _BannerAds.Hide();
+        if (_BannerAds != null) _BannerAds.Hide();
     }
 
     public bool IsBannerAdVisible() 
     {
-        return _BannerAds.IsActive();
+        return _BannerAds != null && _BannerAds.IsActive();
     }
 
     public bool IsBannerAdAvailable() 
