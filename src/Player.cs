@@ -1146,12 +1146,16 @@ public class Player : PlayerBase
             MiniGameType = global::MiniGameType.RunningMount;
             _IsMounted = true;
             _MovementState = MovementState.Mounted;
-            // Mounting cancels a throw that is being drawn.
+            // Mounting cancels a throw that is being drawn or waiting to be released.
             if (_IsCocked)
             {
                 _IsCocked = false;
                 DropAxe();
                 AxePath.HidePath();
+            }
+            else if (CockedAxe != null)
+            {
+                DropAxe();
             }
             _Mount = inRunningMount;
             MaxAxeGame.Instance.CameraDolly.StartTransition(CameraTrackingMode.TrackMaxMountBase, .5f);
