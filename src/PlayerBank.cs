@@ -159,6 +159,11 @@ public class PlayerBank
                 _Table[ cType ] = new BankedCurrency( keyVal.Value );
             }
         }
+        // The tile count is not saved, so it resumes from the latest tile marker that was.
+        foreach( BankedCurrency bankedCurrency in _Table.Values )
+        {
+            TilesVisitedByUserCount = Mathf.Max( TilesVisitedByUserCount, Mathf.Max( bankedCurrency.LastTileOffered, bankedCurrency.LastTileAcquired ) );
+        }
 
         // The override runs before GoldString is built, so the shown gold matches any forced
         // value.
