@@ -256,7 +256,7 @@ public class PlayerBase : RootMotionListener
                 // Guarantee we load hands in preview and for store with invisible material
                 // All hand meshes are same with material that has an empty texture except default
                 // UI meshes don't hide behind the player mesh, it appears in front for some angles so hack this wrong not to show
-                if (inIsForStore && equippedGloveData.IDString != "BareHand")
+                if (inIsForStore && equippedGloveData.IDString != "DefaultHand")
                 {
                     equippedGloveMaterial = inInvisibleMaterial;
                 }
