@@ -246,6 +246,14 @@ public class PlayerOrAxeTarget : MonoBehaviour
 		ZToKnockTo = transform.position.z - inMeters;
 		StartZ = transform.position.z;
 		
+		// A behaviour already switched off by a running knockback stays stored; only its timer restarts.
+		if( IsInvoking( "ReEnableMovementBehavior" ) )
+		{
+			CancelInvoke( "ReEnableMovementBehavior" );
+			Invoke( "ReEnableMovementBehavior", _TimeToKnockBack );
+			return;
+		}
+		
 		// Disable movement behaviors
 		_MovementBehaviorToReEnable = GetComponent< MovesTowardsVictim >();
 		if( _MovementBehaviorToReEnable && _MovementBehaviorToReEnable.enabled ) {
@@ -484,18 +492,24 @@ public class PlayerOrAxeTarget : MonoBehaviour
 		}
 		// Called on every hit, even when the amount is zero.
 		inPlayer.HandleGoldStolen( _GoldToStealOnPlayerHit );
+		// When this hit kills, TakeDamage pays score and dice tokens.
+		bool isPaidByKill = _ShouldDestroyOnPlayerCollision && Health > 0;
+		Combo collisionCombo = null;
 		if( inPlayer.IsLocalCollisionComboActive )
 		{
-			Combo collisionCombo = inPlayer.LocalCollisionCombo;
+			collisionCombo = inPlayer.LocalCollisionCombo;
 			collisionCombo.AddTarget( this );
 			_PlaceInAxeCombo = collisionCombo.Count;
-			collisionCombo.ReceiveScore( _ScoreValue );
+			if( !isPaidByKill )
+			{
+				collisionCombo.ReceiveScore( _ScoreValue );
+			}
 		}
-		else
+		else if( !isPaidByKill )
 		{
 			inPlayer.ReceiveScoreOutsideOfCombo( _ScoreValue, true );
 		}
-		if( _DiceTokenValue > 0 )
+		if( _DiceTokenValue > 0 && !isPaidByKill )
 		{
 			inPlayer.ReceiveDiceTokens( _DiceTokenValue, true );
 		}
@@ -511,7 +525,7 @@ public class PlayerOrAxeTarget : MonoBehaviour
 		{
 			// Large enough to take any health to zero, so the target dies through the normal
 			// TakeDamage path.
-			TakeDamage( 9001, inPlayer, null );
+			TakeDamage( 9001, inPlayer, collisionCombo );
 		}
 	}
 	
@@ -540,6 +554,10 @@ public class PlayerOrAxeTarget : MonoBehaviour
 		_IsAlive = true;
 		_WasKilledByPlayer = false;
 		this.Health = _MaxHealth;
+		if( _DelayBetweenNoHealthAndDeath != 0 && collider != null )
+		{
+			collider.enabled = true;
+		}
 		if( _HitNotKilledAudioSource )
 		{
 			_HitNotKilledAudioSource.enabled = true;

@@ -146,6 +146,11 @@ namespace UnityEngine
 			_timers.RemoveAll(t => t.Owner == (object)owner && (method == null || t.Method == method));
 		}
 
+		internal static bool IsInvoking(MonoBehaviour owner, string method)
+		{
+			return _timers.Exists(t => t.Owner == (object)owner && t.Method == method);
+		}
+
 		/// <summary>Calls each timer that is due, earliest first, at most once per frame.</summary>
 		internal static void RunInvokes()
 		{

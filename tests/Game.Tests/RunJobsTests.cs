@@ -113,6 +113,14 @@ public class RunJobsTests
 		// Tiles stream in ahead of the player as it walks.
 		Assert.True(EngineHost.RunUntil(() => Object.FindObjectsOfType<LevelBase>().Length == 3, 1500));
 		Assert.True(Object.FindObjectsOfType<LevelBase>().Min(l => l.transform.position.z) < player.transform.position.z - 30f);
+
+		// A slime that runs into the player dies of it and pays its 10 once.
+		distance = player.DistanceTravelled;
+		score = player.Score;
+		slime = Place<Monster>("Slime", player.transform.position);
+		EngineHost.Step();
+		Assert.False(slime.IsAlive);
+		Assert.Equal(score + scorePerMeter * (player.DistanceTravelled - distance) + 10f, player.Score, 2);
 	}
 
 	[Fact]
