@@ -244,6 +244,10 @@ public class ScrollBox
 		float num2 = 0f;
 		for (int i = 0; i < itemCount; i++)
 		{
+			if (!_ContentProvider.IsItemVisible(i))
+			{
+				continue;
+			}
 			float num3 = num2 + _ContentProvider.GetItemHeight(i);
 			if (num < num3)
 			{
