@@ -90,7 +90,7 @@ class ShareMenu : BaseMenu
         	Invoke("DoShareScreenShot", 0.1f);
         #endif
 
-        #if UNITY_WP8
+        #if UNITY_WP8 || UNITY_BLACKBERRY
         #else
        		ShareScreenShot();
         #endif
