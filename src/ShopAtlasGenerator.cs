@@ -10,7 +10,7 @@ public class ShopAtlasGenerator : MonoBehaviour
         {
             if (_Instance == null)
             {
-                _Instance = new ShopAtlasGenerator();
+                _Instance = new GameObject("ShopAtlasGenerator").AddComponent<ShopAtlasGenerator>();
             }
             return _Instance;
         }
