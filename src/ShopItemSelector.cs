@@ -481,8 +481,13 @@ public class ShopItemSelector : MonoBehaviour
         {
             _IsTouching = true;
             _Momentum = Vector2.zero;
+            if (_ToIndexTweener != null)
+                _ToIndexTweener.enabled = false;
             _ToIndexTweener = null;
+            if (_SnapToCenterTweener != null)
+                _SnapToCenterTweener.enabled = false;
             _SnapToCenterTweener = null;
+            _ScrollingToItem = null;
             // Remembered so that ScrollingComplete notifies ShopMenu only when the selection
             // really changed.
             _ItemBeforePress = SelectedMenuItem;
