@@ -437,6 +437,8 @@ public class ShopMenuNGUI : BaseMenu
             // it could also be upgraded.
             if (status == ItemStatus.Owned)
             {
+                _BuyForSoftButton.Hide();
+                _BuyForHardButton.Hide();
                 _ActionLabel.text = string.Empty;
                 _WideButtonLabel.text = LM.Localize("Equip");
                 _WideButtonType = BuyButtonType.Equip;
