@@ -265,6 +265,14 @@ public class UIAudioManager : MonoBehaviour
 
         for (int i = 0, count = _ComboAudioSources.Length; i < count; ++i)
         {
+            if (_ComboAudioSources[i].Priority > inPriority && _ComboAudioSources[i].IsPlaying)
+            {
+                return;
+            }
+        }
+
+        for (int i = 0, count = _ComboAudioSources.Length; i < count; ++i)
+        {
             ComboAudioSource source = _ComboAudioSources[i];
             if (source.Priority > inPriority && source.IsPlaying)
             {
