@@ -34,7 +34,7 @@ class UIWidgetReplacer : MonoBehaviour
 
     public void Start()
     {
-        if (_ShouldAutoReplace)
+        if (_ShouldAutoReplace && _Child == null)
         {
             Replace();
         }
@@ -42,7 +42,7 @@ class UIWidgetReplacer : MonoBehaviour
 
     void Replace()
     {
-        // Each call makes a new instance; a second call leaves the earlier one in the scene.
+        // Each call makes a new instance; Start and Child call it only while there is none.
         _Child = (GameObject)Instantiate(_SourcePrefab.gameObject);
         UIWidget newWidget = _Child.GetComponent<UIWidget>();
 
