@@ -100,7 +100,7 @@ public class RewardTable : ScriptableObject
 
 			Vector3 position = inDying.transform.position;
 			GameObject spawned = null;
-			if (rewardPreFab.GetType() != typeof(Monster))
+			if (rewardPreFab.GetComponent<Monster>() == null)
 			{
 				position = new Vector3(position.x, 1.0f, position.z);
 			}
