@@ -133,6 +133,7 @@ public class MovesTowardsVictim : MonoBehaviour, IDamageListener
         var targetPosition = _CurrentWaypoint;
         var myPosition = transform.position;
         var targetDelta = targetPosition - myPosition;
+        targetDelta.y = 0.0f;
 
         MoveTowards(targetPosition, targetDelta);
 

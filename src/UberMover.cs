@@ -222,6 +222,7 @@ public class UberMover : MonoBehaviour, IDamageListener {
 		Vector3 waypointPos = _CurrentWaypoint;
 		Vector3 selfPos = _Transform.position;
 		Vector3 pathDelta = waypointPos - selfPos;
+		pathDelta.y = 0f;
 
 		MoveTowards(waypointPos, pathDelta);
 
