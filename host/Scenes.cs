@@ -4,7 +4,7 @@ using UnityEngine;
 
 /// <summary>
 /// What the scene files would hold: each scene's root objects, each root one GameObject with these
-/// components (shared/jobs.md 1.4), and the prefabs placed in it whose field values the scene
+/// components, and the prefabs placed in it whose field values the scene
 /// gives (src/Resources). Other serialized references are left to the engine stand-in's
 /// placeholders.
 /// </summary>

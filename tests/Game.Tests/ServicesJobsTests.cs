@@ -9,7 +9,7 @@ using TabTale.Plugins.PSDK;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Second half of issue 15: ads, analytics, sharing, video recording, tilt networking, J37's minor jobs.</summary>
+/// <summary>Ads, analytics, sharing, video recording, tilt networking, J37's minor jobs.</summary>
 public class ServicesJobsTests
 {
 	static FreeStuffItem FreeStuffRow(string inName)

@@ -5,7 +5,7 @@ using System.Threading;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Issue 15, first half: inbox, Facebook, leaderboards, achievements, cloud save.</summary>
+/// <summary>Inbox, Facebook, leaderboards, achievements, cloud save.</summary>
 public class SocialJobsTests
 {
 	[Fact]
@@ -211,7 +211,7 @@ public class SocialJobsTests
 		Assert.False(cloudWins(cloud => cloud.IncrementLevel()));
 	}
 
-	// Another device saved inData to Play Games; the game loads it as at start-up (Loader step 7).
+	// Another device saved inData to Play Games; the game loads it as the Loader does at start-up.
 	static void ArriveFromAnotherDevice(PersistentPlayerData inData, bool inIsSignedRight)
 	{
 		string json = inData.GetAsJSON().ToString();
