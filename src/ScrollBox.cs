@@ -93,7 +93,7 @@ public class ScrollBox
 			// Zero when content fits the box. Example: items 500 high, box 100, padding 20 gives
 			// 380.
 			_MaxScrollOffset = Mathf.Max(_ContentProvider.GetHeightOfAllItems() - BoxRect.height - _ContentProvider.InternalPadding.y, 0f);
-			float num = 0f - _ScrollOffset + _ContentProvider.InternalPadding.y;
+			float itemTop = -_ScrollOffset + _ContentProvider.InternalPadding.y;
 			_ContentProvider.DrawBackground();
 			int itemCount = _ContentProvider.GetItemCount();
 			for (int i = 0; i < itemCount; i++)
@@ -103,12 +103,12 @@ public class ScrollBox
 					float itemHeight = _ContentProvider.GetItemHeight(i);
 					// Only items wholly above the top are skipped; items below the box are still
 					// drawn, and the group clips them.
-					if (!_ShouldClipOffscreenElement || (num + itemHeight > 0f))
+					if (!_ShouldClipOffscreenElement || (itemTop + itemHeight > 0f))
 					{
-						_ContentProvider.DrawElement(num, i);
+						_ContentProvider.DrawElement(itemTop, i);
 					}
 					// Hidden items take no vertical space.
-					num += itemHeight;
+					itemTop += itemHeight;
 				}
 			}
 			GUI.EndGroup();
@@ -141,9 +141,9 @@ public class ScrollBox
 			// When content fits, dragging leaves the offset unchanged.
 			if (_MaxScrollOffset > 0f)
 			{
-				float scrollOffset = _ScrollOffset;
-				float num = _FingerPosAtFingerDown.y - inFingerPosInMenuSpace.y;
-				_ScrollOffset = _ScrollOffsetAtFingerDown + num;
+				float previousScrollOffset = _ScrollOffset;
+				float fingerDistance = _FingerPosAtFingerDown.y - inFingerPosInMenuSpace.y;
+				_ScrollOffset = _ScrollOffsetAtFingerDown + fingerDistance;
 				if (_ScrollOffset < 0f)
 				{
 					// Rubber band: past an end the list moves a quarter of the finger distance.
@@ -155,7 +155,7 @@ public class ScrollBox
 					_ScrollOffset = _MaxScrollOffset + (_ScrollOffset - _MaxScrollOffset) * 0.25f;
 				}
 				// Pixels per second, taken from the paused clock.
-				_ScrollVelocity = (_ScrollOffset - scrollOffset) / GameClock.Instance.PausedDeltaTime;
+				_ScrollVelocity = (_ScrollOffset - previousScrollOffset) / GameClock.Instance.PausedDeltaTime;
 				// Moving average weighting each new sample at 0.1.
 				_AvgScrollVelocity = 0.1f * _ScrollVelocity + 0.9f * _AvgScrollVelocity;
 			}
@@ -165,14 +165,14 @@ public class ScrollBox
 			// Snap moves at most 2000 px/s; Min keeps it from overshooting the target.
 			if (_ShouldSnap && _ScrollOffset != _DesiredScrollOffset)
 			{
-				float num2 = _SnapSpeed * GameClock.Instance.PausedDeltaTime;
+				float snapStep = _SnapSpeed * GameClock.Instance.PausedDeltaTime;
 				if (_ScrollOffset < _DesiredScrollOffset)
 				{
-					_ScrollOffset += Mathf.Min(num2, _DesiredScrollOffset - _ScrollOffset);
+					_ScrollOffset += Mathf.Min(snapStep, _DesiredScrollOffset - _ScrollOffset);
 				}
 				else
 				{
-					_ScrollOffset -= Mathf.Min(num2, _ScrollOffset - _DesiredScrollOffset);
+					_ScrollOffset -= Mathf.Min(snapStep, _ScrollOffset - _DesiredScrollOffset);
 				}
 			}
 			else if (_ScrollVelocity != 0f)
@@ -239,21 +239,21 @@ public class ScrollBox
 	private int GetIndexOfItemContainingPoint(Vector2 inPosition)
 	{
 		// Converts menu space to content space: box-relative y, plus scroll, minus top padding.
-		float num = inPosition.y - BoxRect.y + _ScrollOffset - _ContentProvider.InternalPadding.y;
+		float contentY = inPosition.y - BoxRect.y + _ScrollOffset - _ContentProvider.InternalPadding.y;
 		int itemCount = _ContentProvider.GetItemCount();
-		float num2 = 0f;
+		float itemTop = 0f;
 		for (int i = 0; i < itemCount; i++)
 		{
 			if (!_ContentProvider.IsItemVisible(i))
 			{
 				continue;
 			}
-			float num3 = num2 + _ContentProvider.GetItemHeight(i);
-			if (num < num3)
+			float itemBottom = itemTop + _ContentProvider.GetItemHeight(i);
+			if (contentY < itemBottom)
 			{
 				return i;
 			}
-			num2 = num3;
+			itemTop = itemBottom;
 		}
 		// A point below every item maps to the last one. With no items this gives -1, which the
 		// caller treats as no hit.
