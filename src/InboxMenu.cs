@@ -167,8 +167,8 @@ public class InboxMenu : BaseMenu
 
 	private void DeleteAllFriendElements()
 	{
-		FriendSelectorElement[] componentsInChildren = _Grid.transform.GetComponentsInChildren<FriendSelectorElement>();
-		foreach (FriendSelectorElement friendSelectorElement in componentsInChildren)
+		FriendSelectorElement[] friendElements = _Grid.transform.GetComponentsInChildren<FriendSelectorElement>();
+		foreach (FriendSelectorElement friendSelectorElement in friendElements)
 		{
 			UnityEngine.Object.Destroy(friendSelectorElement.gameObject);
 		}
@@ -176,8 +176,8 @@ public class InboxMenu : BaseMenu
 
 	private void DeleteAllMessageElements()
 	{
-		InboxMessageElement[] componentsInChildren = _Grid.transform.GetComponentsInChildren<InboxMessageElement>();
-		foreach (InboxMessageElement inboxMessageElement in componentsInChildren)
+		InboxMessageElement[] messageElements = _Grid.transform.GetComponentsInChildren<InboxMessageElement>();
+		foreach (InboxMessageElement inboxMessageElement in messageElements)
 		{
 			UnityEngine.Object.Destroy(inboxMessageElement.gameObject);
 		}
@@ -186,14 +186,14 @@ public class InboxMenu : BaseMenu
 	private void RepositionAndResizeElements()
 	{
 		_Panel.onGeometryUpdated -= RepositionAndResizeElements;
-		InboxMessageElement[] componentsInChildren = _Grid.transform.GetComponentsInChildren<InboxMessageElement>();
-		foreach (InboxMessageElement inboxMessageElement in componentsInChildren)
+		InboxMessageElement[] messageElements = _Grid.transform.GetComponentsInChildren<InboxMessageElement>();
+		foreach (InboxMessageElement inboxMessageElement in messageElements)
 		{
 			// Rows are 24 narrower than the frame; a 600-wide frame gives 576.
 			inboxMessageElement.SetWidth(_InBoxFrameSprite.width - 24);
 		}
-		FriendSelectorElement[] componentsInChildren2 = _Grid.transform.GetComponentsInChildren<FriendSelectorElement>();
-		foreach (FriendSelectorElement friendSelectorElement in componentsInChildren2)
+		FriendSelectorElement[] friendElements = _Grid.transform.GetComponentsInChildren<FriendSelectorElement>();
+		foreach (FriendSelectorElement friendSelectorElement in friendElements)
 		{
 			friendSelectorElement.SetWidth(_InBoxFrameSprite.width - 24);
 		}
@@ -219,24 +219,24 @@ public class InboxMenu : BaseMenu
 
 	private void SpawnElementForFriend(SocialPlayer inSocialPlayer)
 	{
-		FriendSelectorElement component = ((GameObject)UnityEngine.Object.Instantiate(_FriendSelectorElementPrefab.gameObject)).GetComponent<FriendSelectorElement>();
+		FriendSelectorElement friendElement = ((GameObject)UnityEngine.Object.Instantiate(_FriendSelectorElementPrefab.gameObject)).GetComponent<FriendSelectorElement>();
 		// Every tab except GiveRez produces request rows.
 		SocialMessage.MessageType inMessageType = ((_CurrentTabVar != Tabs.GiveRez) ? SocialMessage.MessageType.RequestRez : SocialMessage.MessageType.SendRez);
-		component.Init(inSocialPlayer, inMessageType);
-		component.transform.parent = _Grid.transform;
+		friendElement.Init(inSocialPlayer, inMessageType);
+		friendElement.transform.parent = _Grid.transform;
 		// Assigning transform.parent keeps the world scale, so local scale is reset to match the
 		// grid.
-		component.transform.localScale = Vector3.one;
-		component.SetWidth(_InBoxFrameSprite.width - 24);
+		friendElement.transform.localScale = Vector3.one;
+		friendElement.SetWidth(_InBoxFrameSprite.width - 24);
 	}
 
 	private void SpawnElementForMessage(SocialMessage inSocialMessage)
 	{
-		InboxMessageElement component = ((GameObject)UnityEngine.Object.Instantiate(_InboxMessageElementPrefab.gameObject)).GetComponent<InboxMessageElement>();
-		component.Init(inSocialMessage);
-		component.transform.parent = _Grid.transform;
-		component.transform.localScale = Vector3.one;
-		component.SetWidth(_InBoxFrameSprite.width - 24);
+		InboxMessageElement messageElement = ((GameObject)UnityEngine.Object.Instantiate(_InboxMessageElementPrefab.gameObject)).GetComponent<InboxMessageElement>();
+		messageElement.Init(inSocialMessage);
+		messageElement.transform.parent = _Grid.transform;
+		messageElement.transform.localScale = Vector3.one;
+		messageElement.SetWidth(_InBoxFrameSprite.width - 24);
 	}
 
 	private void DoBegPlayer(FriendSelectorElement inFriendElement)
@@ -318,45 +318,45 @@ public class InboxMenu : BaseMenu
 	/// </summary>
 	private List<SocialPlayer> GetSelectedFriends()
 	{
-		FriendSelectorElement[] componentsInChildren = _Grid.transform.GetComponentsInChildren<FriendSelectorElement>();
-		List<SocialPlayer> list = new List<SocialPlayer>();
-		for (int i = 0; i < componentsInChildren.Length; i++)
+		FriendSelectorElement[] friendElements = _Grid.transform.GetComponentsInChildren<FriendSelectorElement>();
+		List<SocialPlayer> selectedFriends = new List<SocialPlayer>();
+		for (int i = 0; i < friendElements.Length; i++)
 		{
-			FriendSelectorElement friendSelectorElement = componentsInChildren[i];
+			FriendSelectorElement friendSelectorElement = friendElements[i];
 			if (friendSelectorElement.IsChecked)
 			{
-				list.Add(friendSelectorElement.Friend);
+				selectedFriends.Add(friendSelectorElement.Friend);
 			}
 		}
-		return list;
+		return selectedFriends;
 	}
 
 	private List<SocialMessage> GetSelectedInboxMessages()
 	{
-		InboxMessageElement[] componentsInChildren = _Grid.transform.GetComponentsInChildren<InboxMessageElement>();
-		List<SocialMessage> list = new List<SocialMessage>();
-		for (int i = 0; i < componentsInChildren.Length; i++)
+		InboxMessageElement[] messageElements = _Grid.transform.GetComponentsInChildren<InboxMessageElement>();
+		List<SocialMessage> selectedMessages = new List<SocialMessage>();
+		for (int i = 0; i < messageElements.Length; i++)
 		{
-			InboxMessageElement inboxMessageElement = componentsInChildren[i];
+			InboxMessageElement inboxMessageElement = messageElements[i];
 			if (inboxMessageElement.IsChecked)
 			{
-				list.Add(inboxMessageElement.Message);
+				selectedMessages.Add(inboxMessageElement.Message);
 			}
 		}
-		return list;
+		return selectedMessages;
 	}
 
 	private void ToggleCheckAll()
 	{
 		// The master flag flips first and is forced onto every row, whatever each row's state was.
 		IsCheckAllChecked = !IsCheckAllChecked;
-		InboxMessageElement[] componentsInChildren = _Grid.transform.GetComponentsInChildren<InboxMessageElement>();
-		foreach (InboxMessageElement inboxMessageElement in componentsInChildren)
+		InboxMessageElement[] messageElements = _Grid.transform.GetComponentsInChildren<InboxMessageElement>();
+		foreach (InboxMessageElement inboxMessageElement in messageElements)
 		{
 			inboxMessageElement.IsChecked = IsCheckAllChecked;
 		}
-		FriendSelectorElement[] componentsInChildren2 = _Grid.transform.GetComponentsInChildren<FriendSelectorElement>();
-		foreach (FriendSelectorElement friendSelectorElement in componentsInChildren2)
+		FriendSelectorElement[] friendElements = _Grid.transform.GetComponentsInChildren<FriendSelectorElement>();
+		foreach (FriendSelectorElement friendSelectorElement in friendElements)
 		{
 			friendSelectorElement.IsChecked = IsCheckAllChecked;
 		}
@@ -364,10 +364,10 @@ public class InboxMenu : BaseMenu
 
 	private void AcceptInboxMessages(List<SocialMessage> inMessages)
 	{
-		List<SocialPlayer> list = new List<SocialPlayer>();
+		List<SocialPlayer> rezRequesters = new List<SocialPlayer>();
 		Debug.Log("Accepting " + inMessages.Count + " messages");
-		int num = 0;
-		int num2 = 0;
+		int receivedRezCount = 0;
+		int gaveRezCount = 0;
 		// One reply is built here and sent to every sender who asked for a rez.
 		SocialMessage inMessage = new SocialMessage(RaldaZoManager.Instance, "Rez From a Friend", "Here's your resurrection token!", SocialMessage.MessageType.SendRez);
 		for (int i = 0; i < inMessages.Count; i++)
@@ -379,19 +379,19 @@ public class InboxMenu : BaseMenu
 				// Each gift adds exactly one token. A sender with several requests appears once
 				// per request in the reply list.
 				PersistentPlayerData.Instance.PlayerBank.AddCurrency(CurrencyType.Rez, 1);
-				num++;
+				receivedRezCount++;
 				break;
 			case SocialMessage.MessageType.RequestRez:
-				list.Add(socialMessage.Sender);
-				num2++;
+				rezRequesters.Add(socialMessage.Sender);
+				gaveRezCount++;
 				break;
 			}
 		}
-		Analytics.Instance.SendEvent("Gave Rez in response to message", "Level", PersistentPlayerData.Instance.PlayerLevelNum, "count", num2);
-		Analytics.Instance.SendEvent("Received Rez in message", "Level", PersistentPlayerData.Instance.PlayerLevelNum, "count", num);
+		Analytics.Instance.SendEvent("Gave Rez in response to message", "Level", PersistentPlayerData.Instance.PlayerLevelNum, "count", gaveRezCount);
+		Analytics.Instance.SendEvent("Received Rez in message", "Level", PersistentPlayerData.Instance.PlayerLevelNum, "count", receivedRezCount);
 		// Selected messages are deleted whether they were gifts or requests.
 		SocialMessageManager.Instance.DeleteMessages(inMessages);
-		SocialMessageManager.Instance.SendMessageToMany(inMessage, list);
+		SocialMessageManager.Instance.SendMessageToMany(inMessage, rezRequesters);
 		// Saving after the currency change keeps the added tokens.
 		PersistentPlayerData.Instance.Save();
 		DoClose();
