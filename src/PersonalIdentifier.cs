@@ -23,10 +23,9 @@ public class PersonalIdentifier
 
     public long UniqueInt64ID { get {
             string uniqueID = UniqueID.Replace("-", string.Empty);
-            long num1 = Convert.ToInt64(uniqueID.Substring(0, 16), 16);
-            long num2 = Convert.ToInt64(uniqueID.Substring(16, 16), 16);
-            long id = num1 ^ num2;
-            return id;
+            long firstHalf = Convert.ToInt64(uniqueID.Substring(0, 16), 16);
+            long secondHalf = Convert.ToInt64(uniqueID.Substring(16, 16), 16);
+            return firstHalf ^ secondHalf;
         } }
     public long UniqueInt63ID { get { return UniqueInt64ID & 2251799813685247L; } }
 
