@@ -121,10 +121,10 @@ public class ShopItemSelector : MonoBehaviour
         HideTutorialArrow();
 
         // Anything in ShopMenu.ShowOnStartup should take priority
-        ShopMenuItem menuItem2 = PickBestItemToShow(items);
+        ShopMenuItem itemToShow = PickBestItemToShow(items);
         // Jumping (not tweening) runs ScrollingComplete at once, so a selection exists as soon as
         // the menu opens.
-        ScrollToShopMenuItem(menuItem2, true);
+        ScrollToShopMenuItem(itemToShow, true);
 
         _ItemBlackoutSprite.gameObject.SetActive(false);
     }
