@@ -68,7 +68,7 @@ public class ShopMenuItem : MonoBehaviour
 			// DisplayScale.
 			if(inItemData.ShopDisplayScale == Vector3.zero)
 			{
-				itemTransform.localScale = Vector3.Scale(Vector3.one, inItemData.DisplayScale * 0.2f);
+				itemTransform.localScale = inItemData.DisplayScale * 0.2f;
 			}
 			else
 			{
