@@ -274,11 +274,6 @@ public class UIAudioManager : MonoBehaviour
         for (int i = 0, count = _ComboAudioSources.Length; i < count; ++i)
         {
             ComboAudioSource source = _ComboAudioSources[i];
-            if (source.Priority > inPriority && source.IsPlaying)
-            {
-                return;
-            }
-
             if (!source.IsPlaying)
             {
                 lowestPriorityIndex = i;
