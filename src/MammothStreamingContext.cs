@@ -11,9 +11,9 @@ public class MammothStreamingContext : ProceduralStreamingContext
     int _DifficultyForMedium = 0;
     int _DifficultyForHard = 1;
 
-    float _MediumDifficultyChanceForEasy;
-    float _HardDifficultyChanceForEasy;
-    float _HardDifficultyChanceForMedium;
+    float _MediumDifficultyChanceForEasy = 0.5f;
+    float _HardDifficultyChanceForEasy = 0.2f;
+    float _HardDifficultyChanceForMedium = 0.5f;
 
     /// <summary>
     /// A per-tile increase of 1.0 steps NextDifficultyToLoad by exactly one tile each time a tile

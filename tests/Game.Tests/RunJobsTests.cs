@@ -166,6 +166,16 @@ public class RunJobsTests
 		float distance = player.DistanceTravelled;
 		EngineHost.RunFrames(30);
 		Assert.True(player.DistanceTravelled > distance);
+
+		// Past the tutorial tile, the medium band mixes in easy tiles and the hard band easy and medium ones.
+		MammothStreamingContext context = new MammothStreamingContext(3, TileUniverse.Instance.GetTileSet("Mammoth"), 0);
+		context.IncDifficulty(1f - context.NextDifficultyToLoad);   // difficulty 1, the medium band
+		Assert.Contains("Mammoth_Easy_A", Enumerable.Range(0, 30).Select(i => context.PickNextTile().SceneName));
+		context.IncDifficulty(1f);
+		string[] hard = Enumerable.Range(0, 60).Select(i => context.PickNextTile().SceneName).ToArray();
+		Assert.Contains("Mammoth_Easy_A", hard);
+		Assert.Contains("Mammoth_Medium_A", hard);
+		Assert.Contains("Mammoth_Hard_A", hard);
 	}
 
 	[Fact]
