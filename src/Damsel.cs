@@ -70,7 +70,7 @@ public class Damsel : PlayerOrAxeTarget, IDamageListener
 			case DamselStatus.Silent:
 				_TimeOfNextCryChange = timeSinceLevelLoad + _DurationOfHelpCry;
 				_DamselStatus = DamselStatus.CryingForHelp;
-				_SpeechBubble.renderer.material.mainTexture = _WarnBubble;
+				_SpeechBubble.renderer.material.mainTexture = _HelpBubble;
 				break;
 
 			case DamselStatus.CryingForHelp:
@@ -113,7 +113,7 @@ public class Damsel : PlayerOrAxeTarget, IDamageListener
 	public void ExpressWarning()
 	{
 		_DamselStatus = DamselStatus.WantsToWarn;
-		_SpeechBubble.renderer.material.mainTexture = _HelpBubble;
+		_SpeechBubble.renderer.material.mainTexture = _WarnBubble;
 	}
 
 	public override void OnTriggerEnter(Collider inOtherCollider)
