@@ -622,7 +622,7 @@ public class PlayerOrAxeTarget : MonoBehaviour
 	{
 		if( _ShouldDieOnCollisionWithAnything )
 		{
-			// The object is pooled, but the rest of the hit is still handled.
+			// The object is pooled without dying, but bushes are still hurt.
 			PoolingManager.Instance.ReturnObjectToPool( gameObject );
 		}
 		
@@ -635,8 +635,9 @@ public class PlayerOrAxeTarget : MonoBehaviour
 		}
 
 		Projectile projectileScript = gameObject.GetComponent<Projectile>();
-		// A projectile hitting such a target kills itself with no player, so no rewards are given.
-		if( projectileScript != null && otherPAT != null && otherPAT._ShouldDestroyProjectileOnImpact )
+		// A projectile hitting such a target kills itself with no player, so no rewards are given. One that
+		// was just pooled above does not die again.
+		if( !_ShouldDieOnCollisionWithAnything && projectileScript != null && otherPAT != null && otherPAT._ShouldDestroyProjectileOnImpact )
 		{
 			TakeDamage( 99999, null, null );
 		}
